@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace Utility.Forms {
+    [System.ComponentModel.DesignerCategory("code")]
+    class DoubleBufferedForm : ExtendedForm {
+        public DoubleBufferedForm() {
+            DoubleBuffered = true;
+        }
+    }
+}
