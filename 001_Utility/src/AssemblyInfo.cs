@@ -18,3 +18,4 @@ using System.Runtime.InteropServices;
 [assembly: AssemblyFileVersion ("0.8.8.0")]
 [assembly: CLSCompliant(true)]
 [assembly: ComVisible(false)]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("WindowsTutorial.Tests")]

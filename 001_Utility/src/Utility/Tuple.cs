@@ -21,6 +21,11 @@ namespace Utility
             return new Tuple<T1, T2, T3>() { Item1 = v1, Item2 = v2, Item3 = v3 };
         }
 
+        public static Tuple<T1, T2, T3, T4> Create<T1, T2, T3, T4>( T1 v1, T2 v2, T3 v3, T4 v4 )
+        {
+            return New(v1, v2, v3, v4);
+        }
+
         public static Tuple<T1, T2, T3, T4> New<T1, T2, T3, T4>( T1 v1, T2 v2, T3 v3, T4 v4 )
         {
             return new Tuple<T1, T2, T3, T4>() { Item1 = v1, Item2 = v2, Item3 = v3, Item4 = v4 };

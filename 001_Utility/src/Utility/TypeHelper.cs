@@ -423,7 +423,7 @@ namespace Utility
 			}
 		}
 
-		public static bool IsStringConvertible(Type type)
+		public static bool IsStringConvertible(this Type type)
 		{
 			return !(GetStringConvertType(type) == StringConvertType.None);
 		}
@@ -471,7 +471,7 @@ namespace Utility
 				return _stringConvertCache[type];
 		}
 
-		public static bool IsStringConvertible(object obj)
+		public static bool IsStringConvertible(this object obj)
 		{
 			if (obj == null)
 				return false;

@@ -4,6 +4,7 @@ namespace WindowsTutorial
     using System.IO;
     using Utility;
     using Utility.Configuration;
+    using Utility.IO;
 
     public static class Config
     {
@@ -38,7 +39,7 @@ namespace WindowsTutorial
         public static void DoCfg(bool load) {
             string file = Path.Combine(DataFolder, "pcAssistant.cfg");
             string upgrd = Path.Combine(DataFolder, "UPGRADE_pcAssistant.cfg");
-            var f = new XConfig(file);
+            var f = new XConfig(file, null);
             object[] allobjs = { App, Debugger, WinInfo };
             if (load) {
                 // With an upgrade file present, each object first gets its defaults on its own, so

@@ -376,17 +376,17 @@ namespace WindowsTutorial
         private LessonAction GetButtonAction(object btn)
         {
             if(btn==this.picButtonNext)
-                return LessonAction.NextLesson;
+                return LessonAction.Next;
             else if(btn==this.picButtonPause)
                 return LessonAction.Pause;
             else if(btn==this.picButtonPrev)
-                return LessonAction.PrevLesson;
+                return LessonAction.Prev;
             else if(btn==this.picButtonRestart)
                 return LessonAction.Restart;
             else if(btn==this.picButtonResume)
                 return LessonAction.Resume;
             else if(btn==this.picButtonStop)
-                return LessonAction.QuitLesson;
+                return LessonAction.Stop;
             return LessonAction.None;
         }
         /// <summary>
@@ -394,17 +394,17 @@ namespace WindowsTutorial
         /// </summary>
         private Control GetActionButton(LessonAction action)
         {
-            if(action==LessonAction.NextLesson)
+            if(action==LessonAction.Next)
                 return this.picButtonNext;
             else if(action==LessonAction.Pause)
                 return this.picButtonPause;
-            else if(action==LessonAction.PrevLesson)
+            else if(action==LessonAction.Prev)
                 return this.picButtonPrev;
             else if(action==LessonAction.Restart)
                 return this.picButtonRestart;
             else if(action==LessonAction.Resume)
                 return this.picButtonResume;
-            else if(action==LessonAction.QuitLesson)
+            else if(action==LessonAction.Stop)
                 return this.picButtonStop;
             return null;
         }
@@ -461,10 +461,10 @@ namespace WindowsTutorial
             _imgPressed = new Dictionary<LessonAction, Image>();
 
             _imgOriginal.Add(LessonAction.Pause, Resources.pausebutton);
-            _imgOriginal.Add(LessonAction.NextLesson, Resources.nextbutton);
-            _imgOriginal.Add(LessonAction.PrevLesson, Resources.previousbutton);
+            _imgOriginal.Add(LessonAction.Next, Resources.nextbutton);
+            _imgOriginal.Add(LessonAction.Prev, Resources.previousbutton);
             _imgOriginal.Add(LessonAction.Restart, Resources.replaybutton);
-            _imgOriginal.Add(LessonAction.QuitLesson, Resources.stopbutton);
+            _imgOriginal.Add(LessonAction.Stop, Resources.stopbutton);
             _imgOriginal.Add(LessonAction.Resume, Resources.playbutton);
 
             foreach (var p in _imgOriginal)

@@ -12,7 +12,7 @@ namespace Utility.Forms
     /// Dialog that shows SelectedObject through Filter, so filters can hide or add entries before
     /// the grid lists them.
     /// </summary>
-    public class ObjectPropertyEditorForm : Form
+    public partial class ObjectPropertyEditorForm : Form
     {
         /// <summary>
         /// This filter sits in Filter exactly when mnuShowAdvanced is unchecked, so advanced-only

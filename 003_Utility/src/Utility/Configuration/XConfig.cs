@@ -691,7 +691,7 @@ namespace Utility.Configuration {
             object defaultValue = null;
 
             var currentValue = pd.GetValue(obj);
-            var defaultNotNull = TypeHelper.TryGetDefaultPropertyValue(obj, pd, ref defaultValue);
+            var defaultNotNull = TypeHelper.TryGetDefaultPropertyValue(obj, pd, out defaultValue);
             // A property counts as default only when it has a non-null default that equals its
             // current value.
             var isDefault = defaultNotNull && object.Equals(defaultValue, currentValue);

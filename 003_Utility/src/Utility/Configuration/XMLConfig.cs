@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Xml;
 using System.Xml.Serialization;
-using Utility.ObjectExtensions;
 
 namespace Utility.Configuration
 {

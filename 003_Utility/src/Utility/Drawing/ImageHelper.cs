@@ -163,6 +163,7 @@ namespace Utility.Drawing
         private static double Sqr(double value) {return value*value;}
     }
 
+#if SECOND_COPY // ImageGrid is built from 001 Drawing/ImageGrid.cs
     /// <summary>
     /// A grid of 32-bit ARGB pixel values, one int per pixel, that can be cropped and cloned and
     /// turned back into a Bitmap.
@@ -284,4 +285,5 @@ namespace Utility.Drawing
             return base.Crop( crop ) as ImageGrid;
         }
     }
+#endif
 }

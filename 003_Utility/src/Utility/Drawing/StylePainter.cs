@@ -6,7 +6,6 @@ using System.Drawing.Text;
 
 using System.Linq;
 using SWF = System.Windows.Forms;
-using Utility.ObjectExtensions;
 using Utility.Drawing;
 
 namespace Utility.Drawing

@@ -24,10 +24,10 @@ namespace Utility.Forms
 
             // The VCenter flag sets the horizontal position; e.g. client width 200, control width
             // 50, no padding or margin gives Left 75.
-            if ((position & ControlPositionTypes.VCenter) != 0) c.Left = container.Padding.Left + c.Margin.Left + (container.ClientSize.Width - c.Width - container.Padding.Horizontal - c.Margin.Horizontal) / 2;
+            if ((position & ControlPositionTypes.Vertical) != 0) c.Left = container.Padding.Left + c.Margin.Left + (container.ClientSize.Width - c.Width - container.Padding.Horizontal - c.Margin.Horizontal) / 2;
             // The HCenter flag sets the vertical position, the mirror of the line above; integer
             // division rounds an odd leftover down.
-            if ((position & ControlPositionTypes.HCenter) != 0) c.Top = container.Padding.Top + c.Margin.Top + (container.ClientSize.Height - c.Height - container.Padding.Vertical - c.Margin.Vertical) / 2;
+            if ((position & ControlPositionTypes.Horizontal) != 0) c.Top = container.Padding.Top + c.Margin.Top + (container.ClientSize.Height - c.Height - container.Padding.Vertical - c.Margin.Vertical) / 2;
 
         }
 
@@ -63,24 +63,24 @@ namespace Utility.Forms
             }
             // default:
             // check the layout types and apply them.
-            if ((posFlags & RelativeLayout.CopyHeight) != 0)
+            if ((posFlags & RelativeLayout.MatchHeight) != 0)
             {
                 // Height and width are copied before positioning because the Left, Above,
                 // AlignRight and AlignBottom cases subtract the new size.
                 c.Height = referenceBounds.Height + referenceMargins.Vertical - componentMargins.Vertical;
             }
-            if ((posFlags & RelativeLayout.CopyWidth) != 0)
+            if ((posFlags & RelativeLayout.MatchWidth) != 0)
             {
                 c.Width = referenceBounds.Width + referenceMargins.Horizontal - componentMargins.Horizontal;
             }
             // Only the first matching horizontal flag applies, in this order, so combining flags
             // such as Right and AlignLeft gives Right.
-            if ((posFlags & RelativeLayout.Right) != 0)
+            if ((posFlags & RelativeLayout.RightOf) != 0)
             {
                 // layout autowidth c on right. 
                c.Left  = referenceBounds.Right + referenceMargins.Right + componentMargins.Left;
             }
-            else if ((posFlags & RelativeLayout.Left) != 0)
+            else if ((posFlags & RelativeLayout.LeftOf) != 0)
             {
                 // layout autowidth c on left. 
                 c.Left = referenceBounds.Left - referenceMargins.Left - componentMargins.Right - c.Width;
@@ -95,17 +95,17 @@ namespace Utility.Forms
             {
                 c.Left = referenceBounds.Right - referenceMargins.Right + componentMargins.Right - c.Width;
             }
-            else if ((posFlags & RelativeLayout.LayoutLeft) != 0)
+            else if ((posFlags & RelativeLayout.FarLeft) != 0)
             {
                 c.Left = componentPadding.Left + componentMargins.Left;
             }
-            else if ((posFlags & RelativeLayout.LayoutRight) != 0)
+            else if ((posFlags & RelativeLayout.FarRight) != 0)
             {
                 // Needs a parent; measured from the parent's full width, not its client width.
                 c.Left = c.Parent.Width - componentPadding.Right - componentMargins.Right - c.Width;
             
             }
-            else if ((posFlags & RelativeLayout.CentreH) != 0)
+            else if ((posFlags & RelativeLayout.CenterHoriz) != 0)
             {
                 // E.g. reference at 100 with width 80 and a control of width 40 with no margins
                 // gives Left 120.
@@ -130,16 +130,16 @@ namespace Utility.Forms
             {
                 c.Top = referenceBounds.Bottom - referenceMargins.Bottom + componentMargins.Bottom - (c.Height);
             }
-            else if ((posFlags & RelativeLayout.LayoutTop) != 0)
+            else if ((posFlags & RelativeLayout.FarTop) != 0)
             {
                 c.Top = componentPadding.Top + componentMargins.Top;
             }
-            else if ((posFlags & RelativeLayout.LayoutBottom) != 0)
+            else if ((posFlags & RelativeLayout.FarBottom) != 0)
             {
                 // Needs a parent; uses the parent's full height, including any border or caption.
                 c.Top = c.Parent.Height - componentPadding.Bottom - componentMargins.Bottom - c.Height;
             }
-            else if ((posFlags & RelativeLayout.CentreY) != 0)
+            else if ((posFlags & RelativeLayout.CenterVert) != 0)
             {
                 c.Top = referenceBounds.Top + (referenceBounds.Height + referenceMargins.Vertical - c.Height - componentMargins.Vertical) / 2;
             }

@@ -18,6 +18,7 @@ namespace Utility.Forms
 		ClipDescription = 0x4
 	}
 
+#if SECOND_COPY // RelativeLayout is built from 001 Forms/Utility.Forms.BoundsHelper.cs
 	/// <summary>
 	/// Bits are grouped by range: placement low, alignment and far edges next, centering, size
 	/// matching, then margin/padding overrides.
@@ -45,4 +46,5 @@ namespace Utility.Forms
 		IgnoreMargins = 0x100000,
 		IgnorePadding = 0x200000,
 	}
+#endif
 }

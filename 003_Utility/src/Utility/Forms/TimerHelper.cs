@@ -7,7 +7,7 @@ namespace Utility.Forms {
             public object Tag = null;
         }
 
-        public static void SetTimeout(System.ComponentModel.ISynchronizeInvoke uiElement, int interval, Action action) {
+        public static void SetTimeout(this System.ComponentModel.ISynchronizeInvoke uiElement, int interval, Action action) {
             SetTimeout(uiElement, interval, DelayedCall.Create(action));
         }
 

@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Text.RegularExpressions;
 using System.Drawing.Design;
-using Utility.Strings;
 using System.IO;
 using System.Xml.Serialization;
-using Utility.ObjectExtensions;
 
 namespace Utility.IO
 {
