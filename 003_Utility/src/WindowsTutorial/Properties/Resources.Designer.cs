@@ -17,6 +17,14 @@ namespace WindowsTutorial.Properties {
             }
         }
 
+        /// <summary>
+        /// The images are PNG files embedded beside the .resx (blank placeholders for the art).
+        /// </summary>
+        static System.Drawing.Bitmap Image(string name) {
+            using (var stream = typeof(Resources).Assembly.GetManifestResourceStream("WindowsTutorial.Properties.Images." + name + ".png"))
+                return new System.Drawing.Bitmap(stream);
+        }
+
         internal static CultureInfo Culture {
             get { return resourceCulture; }
             set { resourceCulture = value; }
@@ -27,59 +35,59 @@ namespace WindowsTutorial.Properties {
         }
 
         internal static System.Drawing.Bitmap mini_menu_title {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("mini_menu_title", resourceCulture); }
+            get { return Image("title"); }
         }
 
         internal static System.Drawing.Bitmap pausebutton {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("pausebutton", resourceCulture); }
+            get { return Image("button"); }
         }
 
         internal static System.Drawing.Bitmap previousbutton {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("previousbutton", resourceCulture); }
+            get { return Image("button"); }
         }
 
         internal static System.Drawing.Bitmap nextbutton {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("nextbutton", resourceCulture); }
+            get { return Image("button"); }
         }
 
         internal static System.Drawing.Bitmap stopbutton {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("stopbutton", resourceCulture); }
+            get { return Image("button"); }
         }
 
         internal static System.Drawing.Bitmap replaybutton {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("replaybutton", resourceCulture); }
+            get { return Image("button"); }
         }
 
         internal static System.Drawing.Bitmap playbutton {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("playbutton", resourceCulture); }
+            get { return Image("button"); }
         }
 
         internal static System.Drawing.Bitmap play_blue16 {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("play_blue16", resourceCulture); }
+            get { return Image("icon16"); }
         }
 
         internal static System.Drawing.Bitmap fast_forward_blue16 {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("fast_forward_blue16", resourceCulture); }
+            get { return Image("icon16"); }
         }
 
         internal static System.Drawing.Bitmap pause_blue16 {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("pause_blue16", resourceCulture); }
+            get { return Image("icon16"); }
         }
 
         internal static System.Drawing.Bitmap stop_blue16 {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("stop_blue16", resourceCulture); }
+            get { return Image("icon16"); }
         }
 
         internal static System.Drawing.Bitmap DDORes_dll_28_10 {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("DDORes_dll_28_10", resourceCulture); }
+            get { return Image("icon16"); }
         }
 
         internal static System.Drawing.Bitmap search {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("search", resourceCulture); }
+            get { return Image("icon16"); }
         }
 
         internal static System.Drawing.Bitmap advanced {
-            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("advanced", resourceCulture); }
+            get { return Image("icon16"); }
         }
     }
 }
