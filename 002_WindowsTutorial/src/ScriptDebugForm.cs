@@ -548,7 +548,7 @@ namespace WindowsTutorial
 
         private bool TestHotkey(KeyCombination keys, KeyHookEventArgs e)
         {
-            if (e.Event == KeyEventType.Down && KeyCombination.IsKeyPressed(keys, true, e.Key, true))
+            if (e.Event == KeyEventType.KeyDown && KeyCombination.IsKeyPressed(keys, true, e.Key, true))
             {
                 System.Diagnostics.Debug.Print("Keypress {0} IsPressed=True", keys);
                 e.Handled = true; // will cause the library not to pass the data on to the OS and apps

@@ -4,11 +4,14 @@
  * DLLs; app.config maps their names here (<dllmap>). The window and GDI calls do the
  * plain thing: the program's windows belong to Mono's WinForms, not to a native
  * desktop. winmm's MCI keeps real per-alias state (open/play/pause/stop/seek/status)
- * with the position driven by the clock; nothing is sent to a sound device.
+ * with the position driven by the clock; nothing is sent to a sound device. A
+ * "play ... notify" posts MM_MCINOTIFY to the callback window when play-back ends
+ * (see "MM_MCINOTIFY" below).
  * Strings come in as UTF-8 (Mono marshals CharSet.Ansi/Auto that way on Linux).
  * Build: gcc -shared -fPIC -O2 -o libwinapi.so winapi.c
  */
 #include <ctype.h>
+#include <dlfcn.h>
 #include <errno.h>
 #include <limits.h>
 #include <pthread.h>
@@ -122,6 +125,7 @@ typedef struct {
 	int repeat;
 	int volume;          /* 0..1000 */
 	int audio_on;
+	uintptr_t notify;    /* window awaiting MM_MCINOTIFY for the current play, or 0 */
 } Device;
 
 #define MAX_DEVICES 64
@@ -159,6 +163,130 @@ static void freeze(Device *d, int mode)
 {
 	d->pos = position(d);
 	d->mode = mode;
+}
+
+/* ---------------- winmm: MM_MCINOTIFY ----------------
+ * Mono's WinForms (X11 driver) takes a posted window message as an X ClientMessage of type
+ * "_SWF_PostMessageAtom", format 32, data.l = { hwnd, msg, wParam, lParam }, where hwnd is the
+ * window's Handle, an X window id. A notify thread sends these on its own X connection:
+ * MCI_NOTIFY_SUCCESSFUL when a "play ... notify" reaches its end, MCI_NOTIFY_ABORTED when
+ * play/stop/pause/seek/close interrupts it first. libX11 is loaded at run time; without it
+ * or without a display the notices are dropped. */
+
+#define MM_MCINOTIFY          0x03B9
+#define MCI_NOTIFY_SUCCESSFUL 1
+#define MCI_NOTIFY_ABORTED    4
+
+typedef struct { int type; unsigned long serial; int send_event; void *display; unsigned long window;
+	unsigned long message_type; int format; long l[5]; } XClientMessage;
+typedef union { XClientMessage c; long pad[24]; } XEventBuf;   /* sizeof(XEvent) */
+typedef struct { int extension, major_opcode, first_event, first_error; } XExtCodesBuf;
+
+typedef struct { uintptr_t hwnd; int id, status; } Notice;
+static Notice outbox[64];
+static int outbox_n;
+static pthread_cond_t notify_cond;
+static int notifier_state; /* 0 not started, 1 running, -1 could not start */
+
+/* Queues the notice of d's pending notify (mci_lock held). */
+static void notify_end(Device *d, int status)
+{
+	if (!d->notify) return;
+	if (outbox_n < (int)(sizeof outbox / sizeof outbox[0]))
+		outbox[outbox_n++] = (Notice){ d->notify, (int)(d - devices) + 1, status };
+	d->notify = 0;
+	pthread_cond_signal(&notify_cond);
+}
+
+/* An error on our own connection (the window is gone) is dropped here rather than passed to
+ * the process-wide X error handler (Mono's, or Xlib's default that exits). Xlib asks this hook
+ * only for errors it reads while waiting for a reply, hence XSync after each send. */
+static int x_ignore_error(void *dpy, void *err, void *codes, int *ret) { *ret = 0; return 1; }
+
+static void x_post(const Notice *m)
+{
+	static void *dpy;
+	static unsigned long atom;
+	static int tried;
+	static int (*send)(void *, unsigned long, int, long, void *);
+	static int (*sync)(void *, int);
+	if (!tried) {
+		void *x = dlopen("libX11.so.6", RTLD_NOW | RTLD_LOCAL);
+		void *(*open)(const char *) = x ? (void *(*)(const char *))dlsym(x, "XOpenDisplay") : NULL;
+		unsigned long (*intern)(void *, const char *, int) = x ? (unsigned long (*)(void *, const char *, int))dlsym(x, "XInternAtom") : NULL;
+		XExtCodesBuf *(*addext)(void *) = x ? (XExtCodesBuf *(*)(void *))dlsym(x, "XAddExtension") : NULL;
+		void *(*seterr)(void *, int, void *) = x ? (void *(*)(void *, int, void *))dlsym(x, "XESetError") : NULL;
+		XExtCodesBuf *codes;
+		tried = 1;
+		send = x ? (int (*)(void *, unsigned long, int, long, void *))dlsym(x, "XSendEvent") : NULL;
+		sync = x ? (int (*)(void *, int))dlsym(x, "XSync") : NULL;
+		if (!open || !intern || !addext || !seterr || !send || !sync || !(dpy = open(NULL))) return;
+		if ((codes = addext(dpy))) seterr(dpy, codes->extension, (void *)x_ignore_error);
+		atom = intern(dpy, "_SWF_PostMessageAtom", 0);
+	}
+	if (!dpy) return;
+	XEventBuf ev;
+	memset(&ev, 0, sizeof ev);
+	ev.c.type = 33; /* ClientMessage */
+	ev.c.display = dpy;
+	ev.c.window = m->hwnd;
+	ev.c.message_type = atom;
+	ev.c.format = 32;
+	ev.c.l[0] = (long)m->hwnd;
+	ev.c.l[1] = MM_MCINOTIFY;
+	ev.c.l[2] = m->status;
+	ev.c.l[3] = m->id;
+	send(dpy, m->hwnd, 0, 0, &ev); /* no event mask: to the client that made the window */
+	sync(dpy, 0);
+}
+
+/* Sends the queued notices and those of plays that reached their end; sleeps until the
+ * next end or the next queued notice. */
+static void *notifier(void *arg)
+{
+	pthread_mutex_lock(&mci_lock);
+	for (;;) {
+		int64_t due = INT64_MAX;
+		for (int i = 0; i < MAX_DEVICES; i++) {
+			Device *d = &devices[i];
+			if (!d->used || !d->notify) continue;
+			position(d);
+			if (d->mode != MODE_PLAYING) notify_end(d, MCI_NOTIFY_SUCCESSFUL);
+			else if (!d->repeat && d->since + d->length - d->pos < due) due = d->since + d->length - d->pos;
+		}
+		if (outbox_n) {
+			Notice batch[sizeof outbox / sizeof outbox[0]];
+			int n = outbox_n;
+			memcpy(batch, outbox, n * sizeof batch[0]);
+			outbox_n = 0;
+			pthread_mutex_unlock(&mci_lock);
+			for (int i = 0; i < n; i++) x_post(&batch[i]);
+			pthread_mutex_lock(&mci_lock);
+		} else if (due == INT64_MAX) {
+			pthread_cond_wait(&notify_cond, &mci_lock);
+		} else {
+			struct timespec ts = { (time_t)(due / 1000), (long)(due % 1000) * 1000000 };
+			pthread_cond_timedwait(&notify_cond, &mci_lock, &ts);
+		}
+	}
+	return NULL;
+}
+
+/* Starts the notify thread on first use (mci_lock held); its clock is now_ms's. */
+static int start_notifier(void)
+{
+	pthread_condattr_t ca;
+	pthread_attr_t ta;
+	pthread_t t;
+	if (notifier_state) return notifier_state > 0;
+	pthread_condattr_init(&ca);
+	pthread_condattr_setclock(&ca, CLOCK_MONOTONIC);
+	pthread_cond_init(&notify_cond, &ca);
+	pthread_attr_init(&ta);
+	pthread_attr_setdetachstate(&ta, PTHREAD_CREATE_DETACHED);
+	notifier_state = pthread_create(&t, &ta, notifier, NULL) == 0 ? 1 : -1;
+	pthread_attr_destroy(&ta);
+	return notifier_state > 0;
 }
 
 static uint32_t le32(const unsigned char *b) { return b[0] | b[1] << 8 | b[2] << 16 | (uint32_t)b[3] << 24; }
@@ -338,10 +466,10 @@ static int mci_open(char **t, int n, char *buf, int size)
 	return MCIERR_OUT_OF_MEMORY;
 }
 
-static int mci_play(Device *d, char **t, int n)
+static int mci_play(Device *d, char **t, int n, uintptr_t hwnd)
 {
 	int64_t from = -1;
-	int repeat = 0;
+	int repeat = 0, notify = 0;
 	for (int i = 2; i < n; i++) {
 		if (!strcasecmp(t[i], "from")) {
 			if (i + 1 >= n) return MCIERR_MISSING_PARAMETER;
@@ -350,11 +478,18 @@ static int mci_play(Device *d, char **t, int n)
 			if (from < 0 || from > d->length) return MCIERR_OUTOFRANGE;
 		} else if (!strcasecmp(t[i], "repeat")) {
 			repeat = 1;
-		} else if (strcasecmp(t[i], "notify") && strcasecmp(t[i], "wait") && strcasecmp(t[i], "fullscreen")) {
+		} else if (!strcasecmp(t[i], "notify")) {
+			notify = 1;
+		} else if (strcasecmp(t[i], "wait") && strcasecmp(t[i], "fullscreen")) {
 			return MCIERR_UNRECOGNIZED_KEYWORD;
 		}
 	}
 	freeze(d, MODE_STOPPED);
+	notify_end(d, MCI_NOTIFY_ABORTED);
+	if (notify && hwnd && start_notifier()) {
+		d->notify = hwnd;
+		pthread_cond_signal(&notify_cond);
+	}
 	if (from >= 0) d->pos = from;
 	d->repeat = repeat;
 	d->since = now_ms();
@@ -378,7 +513,7 @@ static int mci_status(Device *d, char **t, int n, char *buf, int size)
 	return MCIERR_UNRECOGNIZED_KEYWORD;
 }
 
-static int mci_command(char *cmd, char *buf, int size)
+static int mci_command(char *cmd, char *buf, int size, uintptr_t hwnd)
 {
 	char *t[32];
 	int n = 0, r;
@@ -394,12 +529,12 @@ static int mci_command(char *cmd, char *buf, int size)
 	if (n < 2) return MCIERR_MISSING_PARAMETER;
 	if (!(d = find(t[1]))) return MCIERR_INVALID_DEVICE_NAME;
 
-	if (!strcasecmp(verb, "play")) return mci_play(d, t, n);
+	if (!strcasecmp(verb, "play")) return mci_play(d, t, n, hwnd);
 	if (!strcasecmp(verb, "status")) return mci_status(d, t, n, buf, size);
-	if (!strcasecmp(verb, "pause")) { position(d); if (d->mode == MODE_PLAYING) freeze(d, MODE_PAUSED); return 0; }
+	if (!strcasecmp(verb, "pause")) { position(d); if (d->mode == MODE_PLAYING) freeze(d, MODE_PAUSED); notify_end(d, MCI_NOTIFY_ABORTED); return 0; }
 	if (!strcasecmp(verb, "resume")) { if (d->mode == MODE_PAUSED) { d->since = now_ms(); d->mode = MODE_PLAYING; } return 0; }
-	if (!strcasecmp(verb, "stop")) { freeze(d, MODE_STOPPED); return 0; }
-	if (!strcasecmp(verb, "close")) { d->used = 0; return 0; }
+	if (!strcasecmp(verb, "stop")) { freeze(d, MODE_STOPPED); notify_end(d, MCI_NOTIFY_ABORTED); return 0; }
+	if (!strcasecmp(verb, "close")) { notify_end(d, MCI_NOTIFY_ABORTED); d->used = 0; return 0; }
 	if (!strcasecmp(verb, "put")) return 0; /* no video window on this host */
 	if (!strcasecmp(verb, "seek")) {
 		int64_t to;
@@ -409,6 +544,7 @@ static int mci_command(char *cmd, char *buf, int size)
 		else if ((r = parse_int(t[3], &to))) return r;
 		if (to < 0 || to > d->length) return MCIERR_OUTOFRANGE;
 		freeze(d, MODE_STOPPED);
+		notify_end(d, MCI_NOTIFY_ABORTED);
 		d->pos = to;
 		return 0;
 	}
@@ -430,8 +566,7 @@ static int mci_command(char *cmd, char *buf, int size)
 	return MCIERR_UNRECOGNIZED_KEYWORD;
 }
 
-/* hwndCallback is not used: Mono's WinForms windows take no native messages, so no
- * MM_MCINOTIFY is posted; the end of play-back shows as status mode "stopped". */
+/* hwndCallback receives MM_MCINOTIFY for "play ... notify" (see above). */
 EXPORT int32_t mciSendString(const char *command, char *lpszReturnString, int cchReturn, void *hwndCallback)
 {
 	char *cmd;
@@ -440,7 +575,7 @@ EXPORT int32_t mciSendString(const char *command, char *lpszReturnString, int cc
 	if (!command) return MCIERR_MISSING_COMMAND_STRING;
 	if (!(cmd = strdup(command))) return MCIERR_OUT_OF_MEMORY;
 	pthread_mutex_lock(&mci_lock);
-	r = mci_command(cmd, lpszReturnString, cchReturn);
+	r = mci_command(cmd, lpszReturnString, cchReturn, (uintptr_t)hwndCallback);
 	pthread_mutex_unlock(&mci_lock);
 	free(cmd);
 	return r;

@@ -56,6 +56,14 @@ namespace Utility
 	static class StringExtensions
 	{
 		/// <summary>
+		/// Equal ignoring case (ordinal); two nulls are equal.
+		/// </summary>
+		public static bool EqualsNC(this string s, string other)
+		{
+			return string.Equals(s, other, StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
 		/// Retrieve the trailing substring of a string
 		/// </summary>
 		/// <param name="s">The base string from which to find the substring</param>

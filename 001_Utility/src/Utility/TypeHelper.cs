@@ -579,7 +579,7 @@ namespace Utility
 			_typeCache.Add("size", typeof(Size));
 
 		}
-		public static Type GetType(string typeName, bool throwErrorIfNotFound, bool searchReferencedAssemblies, bool loadForReflectionOnly)
+		public static Type GetType(string typeName, bool throwErrorIfNotFound, bool searchReferencedAssemblies, bool loadForReflectionOnly = false)
 		{
 			// Names are lower-cased, so both cache keys and the Type.GetType lookups are
 			// case-insensitive. Because of this, "String" and "string" share one entry.

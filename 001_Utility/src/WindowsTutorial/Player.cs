@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using Utility.Configuration;
-using Utility.Diagnostics;
 
 namespace WindowsTutorial {
     public class FlashPlayParams {

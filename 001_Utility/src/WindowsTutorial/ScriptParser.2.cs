@@ -1,5 +1,4 @@
 using System.Web.UI;
-using f_in_box.util;
 using ManagedWinapi;
 using ManagedWinapi.Windows;
 using Utility;
@@ -96,17 +95,17 @@ namespace WindowsTutorial
 
 		public IList<string> ScriptLog
 		{
-			get { return eu; }
-			private set { eu = value; }
+			get;
+			private set;
 		}
 
-		public HashSet<int> BreakPoints { get { return ew; } set { ew = value; } }
+		public HashSet<int> BreakPoints { get; set; }
 
-		public bool SingleStepMode { get { return ey; } set { ey = value; } }
+		public bool SingleStepMode { get; set; }
 
-		public string FlashMovPath { get { return ez; } set { ez = value; } }
+		public string FlashMovPath { get; set; }
 
-		public string DocsPath { get { return fa; } set { fa = value; } }
+		public string DocsPath { get; set; }
 
 
 		public bool MoviesPlaying { get { return _movies.AnyPlaying; } }
@@ -128,7 +127,7 @@ namespace WindowsTutorial
 		}
 
 		//if an error occured, this will hold the original exception
-		public ScriptException LastError { get { return fb; } private set { fb = value; } }
+		public ScriptException LastError { get; private set; }
 
 		#region Debug & Test Info
 
@@ -190,9 +189,9 @@ namespace WindowsTutorial
 		#endregion
 
 		//this allows the windows with loaded movies to keep playing after the script has stopped or crashed
-		public bool PreserveMovieWindows { get { return fd; } set { fd = value; } }
+		public bool PreserveMovieWindows { get; set; }
 
-		public int IndentSpacesPerTab { get { return fe; } set { fe = value; } }
+		public int IndentSpacesPerTab { get; set; }
 
 		#region State and Task Control
 
@@ -454,14 +453,14 @@ namespace WindowsTutorial
 		#region Event Execution
 		private void OnLogUpdated()
 		{
-			if (eq != null)
-				eq(this, EventArgs.Empty);
+			if (LogUpdate != null)
+				LogUpdate(this, EventArgs.Empty);
 		}
 
 		private void OnUpdate()
 		{
-			if (er != null)
-				er(this, EventArgs.Empty);
+			if (Update != null)
+				Update(this, EventArgs.Empty);
 		}
 
 		private void OnScriptEnded(bool success)
@@ -469,8 +468,8 @@ namespace WindowsTutorial
 			if (_state != null)
 				_state.Finished = true;
 
-			if (eo != null)
-				eo(this, new SuccessEventArgs(success));
+			if (ScriptEnded != null)
+				ScriptEnded(this, new SuccessEventArgs(success));
 		}
 
 		#endregion
@@ -525,8 +524,8 @@ namespace WindowsTutorial
 
 			Deactivate(false);
 
-			if (ep != null)
-				ep( this, EventArgs.Empty );
+			if (Error != null)
+				Error( this, EventArgs.Empty );
 
 			// Errors always end with Stop, which raises the script-ended event with success false
 			// after the error event.
@@ -601,17 +600,17 @@ namespace WindowsTutorial
 			//First we do everything from back to front, and those items on the 'right' should mask similar matches on the left
 
 			//labels first - everything else is wrong if it's a label
-			lexSet.Add(new _syntaxLex(@"^(\w+:)(?:\s|$)", ScriptSyntaxStyles.LocalLabel));
-			lexSet.Add(new _syntaxLex(@"^(:\w+:)(?:\s|$)", ScriptSyntaxStyles.GlobalLabel));
+			lexSet.Add(new _syntaxLex(@"^(\w+:)(?:\s|$)", ScriptSyntaxStyles.Label));
+			lexSet.Add(new _syntaxLex(@"^(:\w+:)(?:\s|$)", ScriptSyntaxStyles.Section));
 
 			//comments next
-			lexSet.Add(new _syntaxLex(@"^:?\w+:\s+(.+)", ScriptSyntaxStyles.LabelComment));
+			lexSet.Add(new _syntaxLex(@"^:?\w+:\s+(.+)", ScriptSyntaxStyles.Comment));
 
 			//function defs next
-			lexSet.Add(new _syntaxLex(@"^function\s+(\w+)\s*\([^)]*\)", ScriptSyntaxStyles.FunctionCall));
+			lexSet.Add(new _syntaxLex(@"^function\s+(\w+)\s*\([^)]*\)", ScriptSyntaxStyles.UserFunction));
 
 			//numbers, if they are standalone without being part of a name, we'll call them constant
-			lexSet.Add(new _syntaxLex(@"(?<![\w\.+-])([+-]?[0-9]+(?:\.[0-9]+)?)(?![\w\.+-])", ScriptSyntaxStyles.Constant));
+			lexSet.Add(new _syntaxLex(@"(?<![\w\.+-])([+-]?[0-9]+(?:\.[0-9]+)?)(?![\w\.+-])", ScriptSyntaxStyles.Number));
 
 			//variable-esque names (begin with ? or $) and variable substitution
 			lexSet.Add(new _syntaxLex(@"(\?\?|\?(?:::)?\$?[\w.#]+|\{\?[^}]+\}|\{\?=[^}]*\})", ScriptSyntaxStyles.Variable));
@@ -626,31 +625,31 @@ namespace WindowsTutorial
 			lexSet.Add(new _syntaxLex(@"(?<=^set\s+\[.*)([\w.]+)(?=.*\])", ScriptSyntaxStyles.Variable));
 
 			//strings - always go last so anything matching within them is bad and gets auto-replaced
-			lexSet.Add(new _syntaxLex(@"(""[^""]*"")", ScriptSyntaxStyles.StringConstant));
-			lexSet.Add(new _syntaxLex(@"('[^']*')", ScriptSyntaxStyles.StringConstant));
+			lexSet.Add(new _syntaxLex(@"(""[^""]*"")", ScriptSyntaxStyles.String));
+			lexSet.Add(new _syntaxLex(@"('[^']*')", ScriptSyntaxStyles.String));
 
 			//=== Matches for keywords and commands ===
 			
 			//$commands or 'keywords' that can be followed by keywords or any names
-			lexSet.Add(new _syntaxLex(@"^(\$\w+)", ScriptSyntaxStyles.UtilityCommand, true));
+			lexSet.Add(new _syntaxLex(@"^(\$\w+)", ScriptSyntaxStyles.Directive, true));
 
-			lexSet.Add(new _syntaxLex(@"(?:^|=|\?:)\s*(\w+)", ScriptSyntaxStyles.Method, true));
-			lexSet.Add(new _syntaxLex(@"(?:^|=|\?:)\s*(\w+)", ScriptSyntaxStyles.Keyword, true));
-			lexSet.Add(new _syntaxLex(@"(?:^|=|\?:)\s*(\w+)", ScriptSyntaxStyles.Command, true));
+			lexSet.Add(new _syntaxLex(@"(?:^|=|\?:)\s*(\w+)", ScriptSyntaxStyles.NativeMethod, true));
+			lexSet.Add(new _syntaxLex(@"(?:^|=|\?:)\s*(\w+)", ScriptSyntaxStyles.ControlWord, true));
+			lexSet.Add(new _syntaxLex(@"(?:^|=|\?:)\s*(\w+)", ScriptSyntaxStyles.NativeMethod, true));
 
 			//commands where only keywords follow
 			lexSet.Add(new _syntaxLex(@"^(?:if|ifnot|elseif|elseifnot|while|until|waitwhile|waituntil|calc)\s+(\w+)",
-			                          ScriptSyntaxStyles.Keyword, true));
+			                          ScriptSyntaxStyles.ControlWord, true));
 
-			lexSet.Add(new _syntaxLex(@"\?[\w.]+\s*[-+*/]?=\s*(\w+)", ScriptSyntaxStyles.Keyword, true));
+			lexSet.Add(new _syntaxLex(@"\?[\w.]+\s*[-+*/]?=\s*(\w+)", ScriptSyntaxStyles.ControlWord, true));
 
 			//special cases (for $magnify, $exists, $area)
-			lexSet.Add(new _syntaxLex(@"\b(?:magnify|exists|area)\s+\[?(\w+)", ScriptSyntaxStyles.Function, true));
+			lexSet.Add(new _syntaxLex(@"\b(?:magnify|exists|area)\s+\[?(\w+)", ScriptSyntaxStyles.AreaSpec, true));
 
 			//"words" blindly last - will match anything and for words that are relevant it takes precedence
 			//(words already found could have been part of a string or variable name)
-			lexSet.Add(new _syntaxLex(@"\b(\w+)\b", ScriptSyntaxStyles.Keyword, true));
-			lexSet.Add(new _syntaxLex(@"\b(\w+)\b", ScriptSyntaxStyles.Function, true));
+			lexSet.Add(new _syntaxLex(@"\b(\w+)\b", ScriptSyntaxStyles.ControlWord, true));
+			lexSet.Add(new _syntaxLex(@"\b(\w+)\b", ScriptSyntaxStyles.NativeFunction, true));
 
 			// The list is built in priority order, then reversed so that higher-priority patterns
 			// are applied last. Because later fills overwrite earlier ones, strings and labels

@@ -78,7 +78,7 @@ namespace WindowsTutorial
                                 var blockStart = currentLine.RefLine.RefLine;
                                 // The frame is popped first, so the loop counter below belongs to
                                 // the frame that holds the loop.
-                                ExitBlock();
+                                ExitBlock(false, false, false);
                                 if (blockStart.Type == LineType.Loop)
                                 {
                                     _state.Frame.LoopCounter++; //inc loop counter on block end and if loop, set then next line.
@@ -168,14 +168,14 @@ namespace WindowsTutorial
                             var errLine = _state.OnErrorGotoLine;
                             // The error object goes into the trap variable and the next line runs
                             // as if nothing failed.
-                            SetVar(_state.ErrorTrapVarName, ex, true);
+                            SetVar(_state.ErrorTrapVarName, ex, true, false, false);
                             WriteLog("Error at {0} stored to TrapErrors variable {1}. Ignored Error: {2}", FmtLine(ActiveLine,true), _state.ErrorTrapVarName, ex.Message);
                         }
                         else
                         {
                             //normal error causes complete stop                                                                                 
                             WriteLog("Script aborted due to {2} error at {1}: {0}", ex.Message, FmtLine(currentLine),type);
-                            OnError(ex, ActiveLine);
+                            OnError(ex, ActiveLine, false);
                             return;                            
                         }
                     }
@@ -281,7 +281,7 @@ namespace WindowsTutorial
                     if (!(argExpr is object[])) argExpr = new object[] { argExpr };
                     info.FunctionArgs = (object[])argExpr;
                 }
-                else if (!SpecialWords[ScriptSyntaxStyles.LineLabel].Contains(match.Groups["func"].Value, StringComparer.CurrentCultureIgnoreCase)) //conflicting with other keyword use.
+                else if (!SpecialWords[ScriptSyntaxStyles.ControlWord].Contains(match.Groups["func"].Value, StringComparer.CurrentCultureIgnoreCase)) //conflicting with other keyword use.
                     line = "eval " + line; //treat like a method call
                 
             }
@@ -396,7 +396,7 @@ namespace WindowsTutorial
                         // The trap variable defaults to $err and is set to null now, so a null
                         // value means no error has happened yet.
                         _state.ErrorTrapVarName = argsA.Try(0, "$err");
-                        SetVar(_state.ErrorTrapVarName, null, true);
+                        SetVar(_state.ErrorTrapVarName, null, true, false, false);
                         _state.OnErrorGotoLine = null;                    
                         break;
                     case "debug":

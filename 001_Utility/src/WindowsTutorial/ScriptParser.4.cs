@@ -135,7 +135,7 @@ namespace WindowsTutorial
                     }
                     break;
                 case "#":
-                    var v1 = EvalExpAsVar(op1);
+                    var v1 = EvalExpAsVar(op1, false);
                     if (v1.Value == null)
                         throw new TutorialException("Invalid indexer expression. The object reference is null.", TutorialError.Syntax);
 
@@ -144,7 +144,7 @@ namespace WindowsTutorial
                     break;
                 case "." :
                 case "->":
-                    var v2 = EvalExpAsVar(op1);
+                    var v2 = EvalExpAsVar(op1, false);
                     if (v2.Value == null)
                         throw new TutorialException("Invalid variable member expression. The object reference is null.", TutorialError.Syntax);
                     

@@ -8,10 +8,7 @@ using System.IO;
 using Utility.Algorithms;
 using Utility.Native;
 using System.Drawing;
-using Utility.Test;
-using Utility.Nodes;
 using Utility.Accessibility;
-using Utility.Reflection;
 using Utility.Threading;
 using Utility.IO;
 using System.Web;
@@ -21,8 +18,6 @@ using System.Security.Principal;
 using System.Text.RegularExpressions;
 using ManagedWinapi;
 using ManagedWinapi.Windows;
-using Utility.Strings;
-using ManagedWinapi.Accessibility;
 using KeysConverterAlias = System.Windows.Forms.KeysConverter;
 
 namespace WindowsTutorial

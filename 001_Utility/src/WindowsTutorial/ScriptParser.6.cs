@@ -102,6 +102,17 @@ namespace WindowsTutorial
 			}
 		}
 
+		/// <summary>
+		/// Stops the operation behind the wait, tells its listeners (Removed) and drops it from the
+		/// list of waits.
+		/// </summary>
+		void ClearWaitCondition(WaitInfo wi)
+		{
+			_methods.CancelOperation(wi);
+			wi.Remove();
+			_state.WaitItems.Remove(wi);
+		}
+
 		void ResetWaitInfoForBlock(ScriptLine blockLine)
 		{
 			if (blockLine.Type == LineType.BlockStart)
@@ -176,10 +187,10 @@ namespace WindowsTutorial
 				{
 					__words = new Dictionary<ScriptSyntaxStyles, string[]>();
 					__words.Add(ScriptSyntaxStyles.Directive, Resources.ScriptDirectives.Split(' '));
-					__words.Add(ScriptSyntaxStyles.Control, Resources.ScriptControlWords.Split(' '));
-					__words.Add(ScriptSyntaxStyles.Action, StringExtensions.Split(Resources.AsyncLocalMethods + " " + Resources.AsyncTutorialMethods + " " + Resources.SyncLocalMethods + " " + Resources.SyncTutorialMethods, ' ', StringSplitOptions.RemoveEmptyEntries));
-					__words.Add(ScriptSyntaxStyles.Functions, Resources.ScriptFunctions.Split(' '));
-					__words.Add(ScriptSyntaxStyles.Area, Resources.ScriptAreaSpecs.Split(' '));
+					__words.Add(ScriptSyntaxStyles.ControlWord, Resources.ScriptControlWords.Split(' '));
+					__words.Add(ScriptSyntaxStyles.NativeMethod, StringExtensions.Split(Resources.AsyncLocalMethods + " " + Resources.AsyncTutorialMethods + " " + Resources.SyncLocalMethods + " " + Resources.SyncTutorialMethods, ' ', StringSplitOptions.RemoveEmptyEntries));
+					__words.Add(ScriptSyntaxStyles.NativeFunction, Resources.ScriptFunctions.Split(' '));
+					__words.Add(ScriptSyntaxStyles.AreaSpec, Resources.ScriptAreaSpecs.Split(' '));
 					__words.Add(ScriptSyntaxStyles.Variable, Resources.ScriptSpecialVars.Split(' '));
 				}
 				return __words;

@@ -12,9 +12,7 @@ namespace WindowsTutorial
     using ManagedWinapi.Windows;
     using Utility;
     using Utility.IO;
-    using Utility.IO.Serialization;
     using Clipboard = System.Windows.Forms.Clipboard;
-    using TEXTMETRIC = ManagedWinapi.Windows.TEXTMETRIC;
     using Timer = System.Windows.Forms.Timer;
 
     public partial class ScriptParser
@@ -95,6 +93,7 @@ namespace WindowsTutorial
             Debug      = 8,
             BlockStart = 0x10,
             BlockEnd   = 0x20,
+            SubSection = 0x40,
             Loop       = 0x80,
             Condition  = 0x100,
             Function   = 0x200,

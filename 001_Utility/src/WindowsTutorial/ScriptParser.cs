@@ -7,14 +7,9 @@ using System.Linq;
 using System.Resources;
 using System.Text.RegularExpressions;
 using Utility;
-using WindowsTutorial.Controls;
-using WindowsTutorial.Helpers;
-using WindowsTutorial.WinCon;
-using WindowsTutorial.WinUI;
 using System.Windows.Forms;
 using Utility.Forms;
 using System.Security.AccessControl;
-using Utility.Forms.UI;
 
 namespace WindowsTutorial
 {
@@ -105,17 +100,6 @@ namespace WindowsTutorial
         private char[] varSeps = { '.', '#' };
 
         #endregion
-
-        public bool Active { get { return !Stopped; } }
-        public bool Stopped { get { return _state == null || _state.Finished; } }
-        public bool Processing { get { return _state != null && _state.Processing; } }
-
-        public HashSet<int> BreakPoints { get; set; }
-        public string FlashMovPath { get; set; }
-        public string DocsPath { get; set; }
-        internal ScriptInternalState State { get { return _state; } }
-        public bool PreserveMovieWindows { get; set; }
-        public int IndentSpacesPerTab { get; set; }
 
         #region Constructor
 
@@ -437,7 +421,7 @@ namespace WindowsTutorial
                 // A skipped movie with a reason shows that reason in a non-modal box, and the
                 // returned wait takes the place of the movie.
                 if (StringExtensions.NotEmpty(missingFileMsg))
-                    return ShowMessageNonModal(missingFileMsg, "Information");
+                    return ShowMessageNonModal(new[] { missingFileMsg, "Information" });
                 return null;
             }
             // A MovieTimeout of zero means no timeout. A positive value is in seconds, so 5 gives
@@ -683,7 +667,6 @@ namespace WindowsTutorial
 
         #region Public Methods
 
-        public IReadOnlyList<string> ScriptLog { get; private set; }
                 
         private string FmtLine(ScriptLine line, bool includeCode)
         {

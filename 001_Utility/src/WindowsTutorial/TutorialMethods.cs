@@ -14,10 +14,8 @@ using System.Windows.Forms;
 using Utility.Forms;
 using Utility.Windows;
 using System.ComponentModel;
-using Utility.Collections;
 using System.Threading;
 using System.Timers;
-using ManagedWinapi.Accessibility;
 
 namespace WindowsTutorial
 {

@@ -9,13 +9,10 @@ using ManagedWinapi.Windows;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using System.Windows.Automation;
-using Utility.ExtensionMethods;
 using Utility;
 using ManagedWinapi;
 using Utility.Forms;
 using System.Web;
-using Utility.ErrorReporting;
-using Utility.Xml.Agility;
 using System.Xml.Linq;
 
 namespace WindowsTutorial

@@ -8,12 +8,31 @@ using Utility.Forms;
 namespace WindowsTutorial
 {
     /// <summary>
-    /// The main menu: lists the lessons of the lesson list and opens the settings editor.
+    /// The main menu: lists the lessons of the lesson list, plays a lesson with the slide menu
+    /// beside it, and opens the settings editor.
     /// </summary>
     internal class MainMenuForm : Form
     {
         internal readonly ListView lstLessons = new ListView();
         readonly FlowLayoutPanel pnlButtons = new FlowLayoutPanel();
+        internal ScriptParser Parser { get; private set; }
+        internal SlideMenuForm SlideMenu { get; private set; }
+        /// <summary>
+        /// The list index of the lesson playing, or -1 for a script picked with Browse.
+        /// </summary>
+        int _lessonIndex = -1;
+        string _scriptPath;
+        /// <summary>
+        /// A script to start once the one playing has ended (Restart, Next, Prev).
+        /// </summary>
+        string _playNext;
+        int _playNextIndex;
+        /// <summary>
+        /// The error that ended the script playing, with its line.
+        /// </summary>
+        string _error;
+        KeyCombination _hkSkip, _hkPause, _hkStop;
+        internal MCI.Media MenuSound { get; private set; }
 
         public MainMenuForm()
         {
@@ -33,6 +52,9 @@ namespace WindowsTutorial
             pnlButtons.FlowDirection = FlowDirection.RightToLeft;
             AddButton("Exit", (s, e) => Close());
             AddButton("Settings", (s, e) => EditSettings());
+            AddButton("Browse", (s, e) => BrowseScript());
+            AddButton("Play", (s, e) => PlaySelected());
+            lstLessons.ItemActivate += (s, e) => PlaySelected();
             Controls.Add(lstLessons);
             Controls.Add(pnlButtons);
         }
@@ -49,6 +71,34 @@ namespace WindowsTutorial
         {
             base.OnLoad(e);
             LoadLessons();
+            PlayMenuSound();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            MenuSound?.Dispose();
+            base.OnFormClosed(e);
+        }
+
+        /// <summary>
+        /// Plays the menu's sound file, unless the settings mute it; a file that can't be played
+        /// leaves the menu silent.
+        /// </summary>
+        void PlayMenuSound()
+        {
+            if (Config.App.MuteMenuSounds)
+                return;
+            try
+            {
+                if (MenuSound == null)
+                    MenuSound = new MCI.Media();
+                MenuSound.Open(Config.App.MenuSoundFile);
+                MenuSound.Play();
+            }
+            catch (MCI.MediaException ex)
+            {
+                System.Diagnostics.Debug.Print("Menu sound: " + ex.Message);
+            }
         }
 
         /// <summary>
@@ -67,6 +117,200 @@ namespace WindowsTutorial
             {
                 MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+        }
+
+        /// <summary>
+        /// Plays the selected lesson: its script is the file named after its number in the
+        /// script folder.
+        /// </summary>
+        internal void PlaySelected()
+        {
+            if (lstLessons.SelectedIndices.Count == 1)
+                PlayLesson(lstLessons.SelectedIndices[0]);
+        }
+
+        internal void PlayLesson(int index)
+        {
+            var lesson = (Lesson)lstLessons.Items[index].Tag;
+            lesson.Path = Path.Combine(Config.App.ScriptFolder, lesson.Number + ".c6s");
+            lesson.IsMediaFound = File.Exists(lesson.Path);
+            if (!lesson.IsMediaFound)
+                MessageBox.Show(this, "The lesson's script was not found: " + lesson.Path, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            else
+                PlayScript(lesson.Path, index);
+        }
+
+        void BrowseScript()
+        {
+            using (var dlg = new OpenFileDialog { Filter = "Lesson scripts (*.c6s)|*.c6s|All files (*.*)|*.*", InitialDirectory = Config.App.ScriptFolder })
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                    PlayScript(dlg.FileName, -1);
+        }
+
+        /// <summary>
+        /// Hides the menu, slides the media buttons in and plays the script; when it ends the
+        /// menu returns.
+        /// </summary>
+        internal void PlayScript(string path, int lessonIndex)
+        {
+            if (Parser == null)
+            {
+                Parser = new ScriptParser();
+                Parser.ScriptEnded += (s, e) => BeginInvoke((Action)(() => Parser_ScriptEnded(e.Success)));
+                Parser.Update += (s, e) => BeginInvoke((Action)UpdateButtons);
+                Parser.Error += (s, e) => _error = "Line " + Parser.GetSourceLineFromLineRef(Parser.LastError.InternalLineRef) + ": " + Parser.LastError.Message;
+                Parser.GlobalKeyEvent += Parser_GlobalKeyEvent;
+            }
+            // The parser is set up as the debugger sets it up (ScriptDebugForm.UpdateParserConfig).
+            Parser.FlashMovPath = Config.App.MovieFolder;
+            Parser.DocsPath = Config.App.DocsFolder;
+            Parser.DefaultIncludeFolder = Config.App.ScriptFolder;
+            Parser.Movies.MultiThreaded = Config.App.MultiThreadFlash;
+            Parser.Movies.FadeFlv = true;
+            _hkSkip = ParseHotkey(Config.App.LessonHotkeySkipWait);
+            _hkPause = ParseHotkey(Config.App.LessonHotkeyPause);
+            _hkStop = ParseHotkey(Config.App.LessonHotkeyStop);
+            _lessonIndex = lessonIndex;
+            _scriptPath = path;
+            _error = null;
+            if (SlideMenu == null || SlideMenu.IsDisposed)
+            {
+                SlideMenu = new SlideMenuForm { ExitOnEscape = false };
+                SlideMenu.ActionButtonClick += SlideMenu_ActionButtonClick;
+                SlideMenu.StartEnter();
+            }
+            Hide();
+            MenuSound?.Close();
+            try
+            {
+                Parser.PlayFile(path);
+            }
+            catch (Exception ex)
+            {
+                // A script that can't be read or compiled never starts.
+                LessonEnded(ex.Message);
+                return;
+            }
+            UpdateButtons();
+        }
+
+        static KeyCombination ParseHotkey(string keys)
+        {
+            try
+            {
+                return KeyCombination.Parse(keys);
+            }
+            catch
+            {
+                return KeyCombination.Empty;
+            }
+        }
+
+        void UpdateButtons()
+        {
+            if (SlideMenu == null || SlideMenu.IsDisposed || Parser == null || !Parser.Active)
+                return;
+            var actions = LessonAction.Restart | LessonAction.Stop | (Parser.Paused ? LessonAction.Resume : LessonAction.Pause);
+            if (_lessonIndex > 0)
+                actions |= LessonAction.Prev;
+            if (_lessonIndex >= 0 && _lessonIndex < lstLessons.Items.Count - 1)
+                actions |= LessonAction.Next;
+            SlideMenu.ButtonsEnabled = actions;
+        }
+
+        internal void SlideMenu_ActionButtonClick(object sender, MediaButtonEventArgs e)
+        {
+            switch (e.Action)
+            {
+                case LessonAction.Pause:
+                    Parser.Pause();
+                    break;
+                case LessonAction.Resume:
+                    Parser.Resume();
+                    break;
+                case LessonAction.Restart:
+                    PlayAfterStop(_scriptPath, _lessonIndex);
+                    break;
+                case LessonAction.Next:
+                case LessonAction.Prev:
+                    int index = _lessonIndex + (e.Action == LessonAction.Next ? 1 : -1);
+                    var lesson = (Lesson)lstLessons.Items[index].Tag;
+                    PlayAfterStop(Path.Combine(Config.App.ScriptFolder, lesson.Number + ".c6s"), index);
+                    break;
+                case LessonAction.Stop:
+                    Parser.Stop();
+                    break;
+            }
+            UpdateButtons();
+        }
+
+        void PlayAfterStop(string path, int lessonIndex)
+        {
+            _playNext = path;
+            _playNextIndex = lessonIndex;
+            if (Parser.Active)
+                Parser.Stop();
+            else
+                Parser_ScriptEnded(false);
+        }
+
+        /// <summary>
+        /// The lesson hotkeys of the settings, as the debugger handles them.
+        /// </summary>
+        void Parser_GlobalKeyEvent(object sender, KeyHookEventArgs e)
+        {
+            if (e.Event != KeyEventType.KeyDown)
+                return;
+            if (KeyCombination.IsKeyPressed(_hkStop, true, e.Key, true))
+            {
+                e.Handled = true;
+                if (Parser.Active)
+                    Parser.Stop();
+            }
+            else if (KeyCombination.IsKeyPressed(_hkPause, true, e.Key, true))
+            {
+                e.Handled = true;
+                if (Parser.Paused)
+                    Parser.Resume();
+                else if (Parser.Running)
+                    Parser.Pause();
+            }
+            else if (KeyCombination.IsKeyPressed(_hkSkip, true, e.Key, true))
+            {
+                e.Handled = true;
+                if (Parser.Waiting)
+                    Parser.SkipToNext();
+            }
+        }
+
+        void Parser_ScriptEnded(bool success)
+        {
+            if (_playNext != null)
+            {
+                var path = _playNext;
+                _playNext = null;
+                if (File.Exists(path))
+                {
+                    PlayScript(path, _playNextIndex);
+                    return;
+                }
+            }
+            LessonEnded(_error);
+        }
+
+        /// <summary>
+        /// The slide menu leaves and the main menu returns, showing the error if there was one.
+        /// </summary>
+        void LessonEnded(string error)
+        {
+            if (SlideMenu != null && !SlideMenu.IsDisposed)
+                SlideMenu.StartExit();
+            SlideMenu = null;
+            Show();
+            PlayMenuSound();
+            Activate();
+            if (error != null)
+                MessageBox.Show(this, error, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         /// <summary>

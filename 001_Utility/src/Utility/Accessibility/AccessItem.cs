@@ -12,7 +12,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Automation;
 
-using Utility.Localization;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
 

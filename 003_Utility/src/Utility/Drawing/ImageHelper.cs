@@ -116,7 +116,7 @@ namespace Utility.Drawing
         /// reads one pixel at a time with GetPixel and SetPixel, so the cost grows with the pixel
         /// count.
         /// </summary>
-        public static Image FlattenAlpha(Image img, int threshold)
+        public static Image FlattenAlpha(this Image img, int threshold)
         {
             var bmp = new Bitmap(img);
             var graphics = Graphics.FromImage(bmp);
