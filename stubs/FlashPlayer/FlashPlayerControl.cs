@@ -40,8 +40,6 @@ namespace FlashPlayer
 
         public MovieFormat Format { get; private set; }
         public string MoviePath { get; private set; }
-        /// <summary>Frames per second (SWF header; FLV metadata "framerate" when present, else 0).</summary>
-        public double FrameRate { get; private set; }
         /// <summary>Frame count of a SWF (0 for an FLV).</summary>
         public int TotalFrames { get; private set; }
         /// <summary>Length of the movie in seconds.</summary>
@@ -82,7 +80,6 @@ namespace FlashPlayer
                     int frames;
                     ReadSwfHeader(fs, text == "CWS", out rate, out frames);
                     Format = MovieFormat.Swf;
-                    FrameRate = rate;
                     TotalFrames = frames;
                     Duration = rate > 0 ? frames / rate : 0;
                 }
@@ -90,8 +87,6 @@ namespace FlashPlayer
                 {
                     Format = MovieFormat.Flv;
                     Duration = ReadFlvDuration(fs, meta);
-                    object fr;
-                    FrameRate = meta.TryGetValue("framerate", out fr) && fr is double ? (double)fr : 0;
                     TotalFrames = 0;
                 }
                 else throw new InvalidDataException("Not a SWF or FLV movie: " + path);

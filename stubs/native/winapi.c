@@ -166,9 +166,9 @@ static void freeze(Device *d, int mode)
 }
 
 /* ---------------- winmm: MM_MCINOTIFY ----------------
- * Mono's WinForms (X11 driver) takes a posted window message as an X ClientMessage of type
- * "_SWF_PostMessageAtom", format 32, data.l = { hwnd, msg, wParam, lParam }, where hwnd is the
- * window's Handle, an X window id. A notify thread sends these on its own X connection:
+ * Mono's WinForms (X11 driver) turns an X ClientMessage of type "_SWF_PostMessageAtom",
+ * format 32, data.l = { hwnd, msg, wParam, lParam } into a posted window message; a window's
+ * Handle there is its X window id. A notify thread sends these on its own X connection:
  * MCI_NOTIFY_SUCCESSFUL when a "play ... notify" reaches its end, MCI_NOTIFY_ABORTED when
  * play/stop/pause/seek/close interrupts it first. libX11 is loaded at run time; without it
  * or without a display the notices are dropped. */

@@ -500,7 +500,7 @@ namespace MCI
 			{
 				// Creating the handle in the constructor gives MCI a window to post to before any
 				// play command.
-				base.CreateHandle(new CreateParams());
+				base.CreateHandle(new CreateParams { Caption = "" });
 			}
 		}
 	}
