@@ -202,9 +202,8 @@ namespace MCI
 				string cmd = "stop {id}";
 				SendMci(cmd);
 				StartTimer(false);
-				// Setting Position sends a play from 0, which restarts play-back rather than
-				// leaving it stopped at the start.
-				Position = 0;
+				// Back to the start, stopped.
+				SendMci("seek {id} to start");
 			}
 		}
 
