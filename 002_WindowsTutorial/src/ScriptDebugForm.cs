@@ -29,7 +29,7 @@ namespace WindowsTutorial
         private bool _updateStyle = false;
         private bool _doUiUpdates = true;
 
-        private ScriptState _prevState = ScriptState.Ready;
+        private ScriptState _prevState = ScriptState.Stopped;
 
         private IContainer components = null;
         private ToolStripButton _activeRecentButton = null;
@@ -617,7 +617,7 @@ namespace WindowsTutorial
                 }
                 else
                 {
-                    _parser.Mode = TutorialMode.Inactive;
+                    _parser.Mode = TutorialMode.Standalone;
                     UpdateParserConfig();
                     // The parser gets a display path even for unsaved text, with " [modified]"
                     // added when there are unsaved edits.
@@ -703,17 +703,17 @@ namespace WindowsTutorial
         {
             switch (state)
             {
-                case ScriptState.Ready:
+                case ScriptState.Stopped:
                     return Color.Gray;
-                case ScriptState.Running:
+                case ScriptState.Processing:
                     return Color.LightGreen;
                 case ScriptState.Paused:
                     return Color.Cyan;
                 case ScriptState.Waiting:
                     return Color.Yellow;
-                case ScriptState.Stopping:
+                case ScriptState.Error:
                     return Color.LightYellow;
-                case ScriptState.Breaking:
+                case ScriptState.Break:
                     return Color.Pink;
             }
             return Color.Purple;
@@ -919,14 +919,14 @@ namespace WindowsTutorial
             Style(ScriptSyntaxStyles.Comment).ForeColor = Color.Green;
             Style(ScriptSyntaxStyles.Comment).Italic = true;
 
-            Style(ScriptSyntaxStyles.InLiners).ForeColor = Color.Navy;
-            Style(ScriptSyntaxStyles.InLiners).Bold = true;
+            Style(ScriptSyntaxStyles.Directive).ForeColor = Color.Navy;
+            Style(ScriptSyntaxStyles.Directive).Bold = true;
 
             Style(ScriptSyntaxStyles.Variable).ForeColor = Color.Purple;
             Style(ScriptSyntaxStyles.Variable).Bold = true;
 
-            Style(ScriptSyntaxStyles.SingleString).ForeColor = Color.Maroon;
-            Style(ScriptSyntaxStyles.ParamString).ForeColor = Color.Brown;
+            Style(ScriptSyntaxStyles.String).ForeColor = Color.Maroon;
+            Style(ScriptSyntaxStyles.String).ForeColor = Color.Brown;
 
             Style(ScriptSyntaxStyles.Label).ForeColor = Color.Red;
             Style(ScriptSyntaxStyles.Label).FontName = "Georgia";
@@ -937,22 +937,22 @@ namespace WindowsTutorial
             Style(ScriptSyntaxStyles.Section).Size = txtScript.Font.Size + 1;
             Style(ScriptSyntaxStyles.Section).FontName = "Georgia";
 
-            Style(ScriptSyntaxStyles.StepLabel).FontName = "Arial";
-            Style(ScriptSyntaxStyles.StepLabel).ForeColor = Color.DarkGray;
+            Style(ScriptSyntaxStyles.Header).FontName = "Arial";
+            Style(ScriptSyntaxStyles.Header).ForeColor = Color.DarkGray;
 
             #endregion
 
             #region Other object styling
 
-            Style(ScriptSyntaxStyles.ControlWords).ForeColor = Color.Blue;
+            Style(ScriptSyntaxStyles.ControlWord).ForeColor = Color.Blue;
 
-            Style(ScriptSyntaxStyles.TutMethod).ForeColor = Color.Teal;
+            Style(ScriptSyntaxStyles.NativeMethod).ForeColor = Color.Teal;
 
-            Style(ScriptSyntaxStyles.BuiltIn).ForeColor = Color.DarkOrange;
+            Style(ScriptSyntaxStyles.NativeFunction).ForeColor = Color.DarkOrange;
 
             Style(ScriptSyntaxStyles.UserFunction).Bold = true;
 
-            Style(ScriptSyntaxStyles.Task).ForeColor = Color.DarkMagenta;
+            Style(ScriptSyntaxStyles.AreaSpec).ForeColor = Color.DarkMagenta;
 
             #endregion
 
@@ -1042,7 +1042,7 @@ namespace WindowsTutorial
                     // predefined variables, the "! =separates" method of variable expansion, and others
                     list.UnionWith(
                         GetScriptWordList(ScriptSyntaxStyles.Variable));
-                    list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.GlobalVariables]);
+                    list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.Variable]);
                 }
                 else
                 {
@@ -1051,16 +1051,16 @@ namespace WindowsTutorial
                     m = Regex.Match(s, @"^\s*(?<ac>\$\w*)$", ro);
                     if (m.Success)
                     {
-                        list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.InLiners]);
+                        list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.Directive]);
                     }
                     else
                     {
                         m = Regex.Match(s, @"(^|=)\s*(?<ac>\w+)$", ro);
                         if (m.Success)
                         {
-                            list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.ControlWords]);
-                            list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.TutMethod]);
-                            list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.BuiltIn]);
+                            list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.ControlWord]);
+                            list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.NativeMethod]);
+                            list.UnionWith(ScriptParser.SpecialWords[ScriptSyntaxStyles.NativeFunction]);
                             list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.UserFunction));
                         }
                         else
@@ -1553,12 +1553,12 @@ namespace WindowsTutorial
             if (sender == variablesToolStripMenuItem)
             {
                 list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.Variable));
-                list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.GlobalVariables));
+                list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.Variable));
             }
             else if (sender == builtInFunctionsToolStripMenuItem)
-                list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.BuiltIn));
+                list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.NativeFunction));
             else if (sender == tutorialMethodsToolStripMenuItem)
-                list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.TutMethod));
+                list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.NativeMethod));
             else if (sender == userFunctionsToolStripMenuItem)
                 list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.UserFunction));
             else if (sender == labelsToolStripMenuItem)
@@ -1566,7 +1566,7 @@ namespace WindowsTutorial
             else if (sender == sectionsToolStripMenuItem)
                 list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.Section));
             else if (sender == controlWordsToolStripMenuItem)
-                list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.ControlWords));
+                list.UnionWith(GetScriptWordList(ScriptSyntaxStyles.ControlWord));
 
 
             if (list.Count != 0)

@@ -660,12 +660,6 @@ namespace WindowsTutorial
 			{
 				string lt = line.Trim();
 
-				//empty lines
-				if (line.Length == 0)
-				{
-					continue;
-				}
-
 				var synArray = new ScriptSyntaxStyles[lt.Length];
 
 				//blank/empty lines (possibly weird invisible unicode)
@@ -901,7 +895,7 @@ namespace WindowsTutorial
 								{
 									string[] args = SplitArgs(sl);
 									string command = args[0].ToLower();
-									string argument = args.Try(1, "").ToLower();
+									string argument = args.Try(1, "");
 
 									switch (command)
 									{

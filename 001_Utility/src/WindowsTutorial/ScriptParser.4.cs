@@ -509,7 +509,14 @@ namespace WindowsTutorial
             {
                 var block = _state.Frame.BlockStartLine.RefLine;
                 if (block.Type == LineType.Loop) // is it a loop block?
-                    return ExitBlock(true, false, false);
+                {
+                    ExitBlock(true, false, false);
+                    // As when its test fails, the counter and enumerator are reset so the next
+                    // loop in this frame starts fresh.
+                    _state.Frame.LoopCounter = 0;
+                    _state.Frame.LoopEnumerator = null;
+                    return true;
+                }
                 if (!ExitBlock(false, false, false))
                     break;
             }

@@ -299,7 +299,7 @@ namespace WindowsTutorial
                     }
 
                 case "win":
-                    VerifyFuncArgs(func, args, 1);
+                    VerifyFuncArgs(func, args, 1, 2);
                     // requireVisible defaults to true here, unlike the one-argument ToWin
                     // overload, which uses the global FindWinVisMode.
                     return ToWin(obj0, false, AsBool(oArgs.Try(1,true)));

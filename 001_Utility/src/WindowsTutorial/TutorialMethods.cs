@@ -1062,7 +1062,7 @@ namespace WindowsTutorial
             var win = FindWin(winD, false, true);
             if (win == null)
             {
-                if (ignoreMissingWin)
+                if (!ignoreMissingWin)
                     throw new TutorialException("Window was not found (So cannot wait for close): " + winName, TutorialError.Runtime);
 
                 OnStatus(token, StatusLevel.Debug, "Window not found: {0}. Assumed already closed.".Fmt( winName));

@@ -52,6 +52,7 @@ namespace WindowsTutorial
             pnlButtons.FlowDirection = FlowDirection.RightToLeft;
             AddButton("Exit", (s, e) => Close());
             AddButton("Settings", (s, e) => EditSettings());
+            AddButton("Debugger", (s, e) => new ScriptDebugForm().Show());
             AddButton("Browse", (s, e) => BrowseScript());
             AddButton("Play", (s, e) => PlaySelected());
             lstLessons.ItemActivate += (s, e) => PlaySelected();
@@ -280,6 +281,14 @@ namespace WindowsTutorial
                 e.Handled = true;
                 if (Parser.Waiting)
                     Parser.SkipToNext();
+            }
+            else if (KeyCombination.IsKeyPressed(ParseHotkey(Config.App.LessonHotkeyShowDebugger), true, e.Key, true))
+            {
+                // The debugger opens on the playing lesson: its text, its current line, its state.
+                e.Handled = true;
+                var debugger = new ScriptDebugForm();
+                debugger.Show();
+                debugger.AttachParser(Parser);
             }
         }
 
