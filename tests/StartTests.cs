@@ -52,7 +52,7 @@ namespace WindowsTutorial.Tests
             }
             finally
             {
-                AppDomain.Unload(domain);
+                // The domain is not unloaded: Mono ends its X connection badly while other windows live.
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             }
         }

@@ -67,9 +67,11 @@ namespace WindowsTutorial {
 
         private void Movie_MovieEvent(object sender, MovieStatusArgs e) {
             OnStatus(e);
-            // When the SWF finishes, only the dimmer is removed. When the FLV finishes, the SWF is
-            // hidden as well and MoviesComplete is raised.
+            // When the SWF finishes, the dimmer is removed; a SWF played without an FLV of its
+            // set ends the set. When the FLV finishes, the SWF is hidden as well and
+            // MoviesComplete is raised.
             if (e.Mode == FlashMode.Swf && e.Complete) HideBg();
+            if (e.Mode == FlashMode.Swf && e.Complete && _flv.State != e.State) OnMoviesCompleted(e);
             if (e.Mode == FlashMode.Flv && e.Complete) OnMoviesCompleted(e);
         }
 

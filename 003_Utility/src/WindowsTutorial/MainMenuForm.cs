@@ -159,7 +159,9 @@ namespace WindowsTutorial
                 Parser = new ScriptParser();
                 Parser.ScriptEnded += (s, e) => BeginInvoke((Action)(() => Parser_ScriptEnded(e.Success)));
                 Parser.Update += (s, e) => BeginInvoke((Action)UpdateButtons);
-                Parser.Error += (s, e) => _error = "Line " + Parser.GetSourceLineFromLineRef(Parser.LastError.InternalLineRef) + ": " + Parser.LastError.Message;
+                // A compile error has no line of its own (-1); its message names the line.
+                Parser.Error += (s, e) => _error = Parser.LastError.InternalLineRef < 0 ? Parser.LastError.Message
+                    : "Line " + Parser.GetSourceLineFromLineRef(Parser.LastError.InternalLineRef) + ": " + Parser.LastError.Message;
                 Parser.GlobalKeyEvent += Parser_GlobalKeyEvent;
             }
             // The parser is set up as the debugger sets it up (ScriptDebugForm.UpdateParserConfig).
