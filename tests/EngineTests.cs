@@ -266,6 +266,16 @@ namespace WindowsTutorial.Tests
         }
 
         [Fact]
+        public void StoppingAScriptClosesTheMessageItWaitsOn()
+        {
+            var parser = ScriptHost.NewParser();
+            parser.PlayFile(ScriptHost.WriteScript("message \"Wait here\""));
+            Assert.True(ScriptHost.PumpUntil(() => Application.OpenForms.OfType<TutorialMessageBox>().Any(), 3000));
+            parser.Stop();
+            Assert.True(ScriptHost.PumpUntil(() => !Application.OpenForms.OfType<TutorialMessageBox>().Any(), 3000));
+        }
+
+        [Fact]
         public void OnErrorAndTrapErrors()
         {
             var p = Run(

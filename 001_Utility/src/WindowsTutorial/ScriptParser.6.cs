@@ -98,7 +98,8 @@ namespace WindowsTutorial
 			if (_state.ActiveLineWaitInfo != null)
 			{
 				_methods.CancelOperation(_state.ActiveLineWaitInfo);
-				_state.ClearWait();
+				// Removal tells the wait's listeners, e.g. a message box closes with its wait.
+				_state.ClearWait().Remove();
 			}
 		}
 
