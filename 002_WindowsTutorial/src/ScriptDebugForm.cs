@@ -546,7 +546,7 @@ namespace WindowsTutorial
             }
         }
 
-        private bool TestHotkey(KeyCombination keys, KeyHookEventArgs e)
+        internal static bool TestHotkey(KeyCombination keys, KeyHookEventArgs e)
         {
             if (e.Event == KeyEventType.KeyDown && KeyCombination.IsKeyPressed(keys, true, e.Key, true))
             {

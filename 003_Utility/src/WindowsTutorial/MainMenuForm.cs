@@ -31,7 +31,7 @@ namespace WindowsTutorial
         /// The error that ended the script playing, with its line.
         /// </summary>
         string _error;
-        KeyCombination _hkSkip, _hkPause, _hkStop;
+        KeyCombination _hkSkip, _hkPause, _hkStop, _hkDebugger;
         internal MCI.Media MenuSound { get; private set; }
 
         public MainMenuForm()
@@ -133,12 +133,17 @@ namespace WindowsTutorial
         internal void PlayLesson(int index)
         {
             var lesson = (Lesson)lstLessons.Items[index].Tag;
-            lesson.Path = Path.Combine(Config.App.ScriptFolder, lesson.Number + ".c6s");
+            lesson.Path = ScriptPathOf(lesson);
             lesson.IsMediaFound = File.Exists(lesson.Path);
             if (!lesson.IsMediaFound)
                 MessageBox.Show(this, "The lesson's script was not found: " + lesson.Path, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             else
                 PlayScript(lesson.Path, index);
+        }
+
+        static string ScriptPathOf(Lesson lesson)
+        {
+            return Path.Combine(Config.App.ScriptFolder, lesson.Number + ".c6s");
         }
 
         void BrowseScript()
@@ -173,6 +178,7 @@ namespace WindowsTutorial
             _hkSkip = ParseHotkey(Config.App.LessonHotkeySkipWait);
             _hkPause = ParseHotkey(Config.App.LessonHotkeyPause);
             _hkStop = ParseHotkey(Config.App.LessonHotkeyStop);
+            _hkDebugger = ParseHotkey(Config.App.LessonHotkeyShowDebugger);
             _lessonIndex = lessonIndex;
             _scriptPath = path;
             _error = null;
@@ -237,8 +243,7 @@ namespace WindowsTutorial
                 case LessonAction.Next:
                 case LessonAction.Prev:
                     int index = _lessonIndex + (e.Action == LessonAction.Next ? 1 : -1);
-                    var lesson = (Lesson)lstLessons.Items[index].Tag;
-                    PlayAfterStop(Path.Combine(Config.App.ScriptFolder, lesson.Number + ".c6s"), index);
+                    PlayAfterStop(ScriptPathOf((Lesson)lstLessons.Items[index].Tag), index);
                     break;
                 case LessonAction.Stop:
                     Parser.Stop();
@@ -258,36 +263,30 @@ namespace WindowsTutorial
         }
 
         /// <summary>
-        /// The lesson hotkeys of the settings, as the debugger handles them.
+        /// The lesson hotkeys of the settings, tested as the debugger tests them.
         /// </summary>
         void Parser_GlobalKeyEvent(object sender, KeyHookEventArgs e)
         {
-            if (e.Event != KeyEventType.KeyDown)
-                return;
-            if (KeyCombination.IsKeyPressed(_hkStop, true, e.Key, true))
+            if (ScriptDebugForm.TestHotkey(_hkStop, e))
             {
-                e.Handled = true;
                 if (Parser.Active)
                     Parser.Stop();
             }
-            else if (KeyCombination.IsKeyPressed(_hkPause, true, e.Key, true))
+            else if (ScriptDebugForm.TestHotkey(_hkPause, e))
             {
-                e.Handled = true;
                 if (Parser.Paused)
                     Parser.Resume();
                 else if (Parser.Running)
                     Parser.Pause();
             }
-            else if (KeyCombination.IsKeyPressed(_hkSkip, true, e.Key, true))
+            else if (ScriptDebugForm.TestHotkey(_hkSkip, e))
             {
-                e.Handled = true;
                 if (Parser.Waiting)
                     Parser.SkipToNext();
             }
-            else if (KeyCombination.IsKeyPressed(ParseHotkey(Config.App.LessonHotkeyShowDebugger), true, e.Key, true))
+            else if (ScriptDebugForm.TestHotkey(_hkDebugger, e))
             {
                 // The debugger opens on the playing lesson: its text, its current line, its state.
-                e.Handled = true;
                 var debugger = new ScriptDebugForm();
                 debugger.Show();
                 debugger.AttachParser(Parser);
