@@ -116,11 +116,26 @@ namespace WindowsTutorial.Tests
         }
 
         [Fact]
-        public void LessonLineWithoutTopicNumberIsAFormatError()
+        public void LessonLineWithoutTopicNumberIsAFormatErrorAtItsFileLine()
         {
-            WriteLessonFile("1.1\tFirst", "x.2\tBad number");
+            WriteLessonFile("# comment", "1.1\tFirst", "x.2\tBad number");
             var ex = Assert.Throws<FormatException>(() => LessonsDB.GetLessons());
+            Assert.Contains("at line 3.", ex.Message);
             Assert.Contains("Line: x.2\tBad number", ex.Message);
+        }
+
+        /// <summary>
+        /// The settings editor's grid asks each setting's converter, as registered at the start.
+        /// </summary>
+        [Fact]
+        public void SettingsEditorTakesTextSettingsAsTextAndListsItemByItem()
+        {
+            DebuggerHelper.RegisterTypes();
+            var props = System.ComponentModel.TypeDescriptor.GetProperties(Config.App);
+            var text = props["ScriptFolder"].Converter;
+            Assert.False(text.GetPropertiesSupported());
+            Assert.Equal("MyScripts", text.ConvertFromString("MyScripts"));
+            Assert.True(props["CompletedLessons"].Converter.GetPropertiesSupported());
         }
 
         [Fact]

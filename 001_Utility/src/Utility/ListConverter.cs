@@ -91,8 +91,10 @@ namespace Utility
 
         public static void RegisterAllLists()
         {
-            // This covers every enumerable, strings included, since string implements IEnumerable.
+            // This covers every enumerable; string implements IEnumerable too, so it gets its own
+            // text converter back and is edited as text.
             Register(typeof(IEnumerable));
+            TypeDescriptor.AddAttributes(typeof(string), new TypeConverterAttribute(typeof(StringConverter)));
         }
     }
 

@@ -66,9 +66,9 @@ namespace WindowsTutorial
                 }
                 catch (Exception ex)
                 {
-                    // The reported line count is worked out from id, which skips comment and blank
-                    // lines, so it may not match the real line in the file.
-                    throw new FormatException("The lessons file has an error at line " + (id + 1) + ".\r\nLine: " + c + "\r\nDetails: " + ex.Message, ex);
+                    // The reported line is the file's, comment and blank lines counted; an earlier
+                    // line with the same text would have failed first, so the first match is this one.
+                    throw new FormatException("The lessons file has an error at line " + (Array.IndexOf(dataLines, c) + 1) + ".\r\nLine: " + c + "\r\nDetails: " + ex.Message, ex);
                 }
             }
 
