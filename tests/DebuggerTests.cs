@@ -463,10 +463,25 @@ namespace WindowsTutorial.Tests
                 Assert.DoesNotContain(node.Nodes.Cast<TreeNode>(), n => n.Text.EndsWith("[ToolStrip]"));
                 Assert.Contains(node.Nodes.Cast<TreeNode>(), n => n.Text.EndsWith("[MenuStrip]"));
 
+                // Options > Exclude Window Classes lays its dialog out with a class a line; the
+                // edited list is kept (a line typed under Mono ends with "\n").
+                string shown = null;
+                WithDialog(() =>
+                {
+                    var dlg = OpenForm<TextInputForm>();
+                    if (dlg == null || !dlg.Visible)
+                        return false;
+                    shown = dlg.DisplayText;
+                    dlg.DisplayText = "MenuStrip\r\nNothing\nTyped";
+                    dlg.DialogResult = DialogResult.OK;
+                    return true;
+                }, () => Click(spy, "mnuOptsExcludeWindowClasses"));
+                Assert.Equal("ToolStrip\r\nNothing", shown);
+
                 Get<ToolStripMenuItem>(spy, "chkIncludeHiddenWindows").Checked = true;
                 spy.Close();
                 Assert.True(Config.WinInfo.IncludeHiddenWindows);
-                Assert.Equal("ToolStrip|Nothing", Config.WinInfo.ExcludeClasses);
+                Assert.Equal("MenuStrip|Nothing|Typed", Config.WinInfo.ExcludeClasses);
 
                 spy = OpenSpy(dbg);
                 Assert.True(Get<ToolStripMenuItem>(spy, "chkIncludeHiddenWindows").Checked);

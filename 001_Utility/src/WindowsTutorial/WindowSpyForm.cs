@@ -568,8 +568,9 @@ namespace WindowsTutorial
         "Exclude Window Classes", "Windows with classnames that exactly match those entered below will be excluded from the window list.") 
         == DialogResult.OK)
       {
-        // Blank lines are dropped, so no empty class name is stored from this dialog.
-        _excludeClassStr = form.DisplayText.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+        // Blank lines are dropped, so no empty class name is stored from this dialog. A line
+        // typed under Mono ends with "\n" alone.
+        _excludeClassStr = form.DisplayText.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         RebuildExclude();
         RefreshWindowList();
       }

@@ -10,8 +10,8 @@ namespace Utility.Forms
         public static void AutoSizeLabelHeight(Label lbl)
         {
 
-            // The font handle and selection are restored and deleted before the HDC is released by
-            // disposing g.
+            // The font handle and selection are restored and deleted, then the HDC is released
+            // before g is disposed.
             using (Graphics g = lbl.CreateGraphics())
             {
                 IntPtr hdc = g.GetHdc();
@@ -47,6 +47,7 @@ namespace Utility.Forms
 
                 Win32.SelectObject(hdc, old_Font);
                 Win32.DeleteObject(new_Font);
+                g.ReleaseHdc(hdc);
             }
            
         }
