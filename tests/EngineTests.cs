@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
 
@@ -336,6 +337,47 @@ namespace WindowsTutorial.Tests
                 Assert.Equal(i == 3 ? 3 : 2, p.GetSourceLineFromLineRef(p.LastError.InternalLineRef));
                 Assert.False(p.GetVarSimple("z", null) is int);
                 Assert.True(p.Stopped);
+            }
+        }
+
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr dpy);
+        [DllImport("libX11.so.6")] static extern int XFree(IntPtr data);
+        [DllImport("libX11.so.6")] static extern IntPtr XGetWMHints(IntPtr dpy, IntPtr w);
+        [DllImport("libX11.so.6")] static extern int XQueryTree(IntPtr dpy, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr kids, out int n);
+
+        /// <summary>
+        /// The urgency hint of the form's WM_HINTS, as `xprop -id` shows it; they are on the
+        /// top-level window around the form's Handle.
+        /// </summary>
+        static bool Urgent(Form form)
+        {
+            var dpy = XOpenDisplay(IntPtr.Zero);
+            try
+            {
+                XQueryTree(dpy, form.Handle, out var root, out var top, out var kids, out var n);
+                XFree(kids);
+                var hints = XGetWMHints(dpy, top);
+                var urgent = (Marshal.ReadInt64(hints) & 0x100) != 0;
+                XFree(hints);
+                return urgent;
+            }
+            finally
+            {
+                XCloseDisplay(dpy);
+            }
+        }
+
+        [Fact]
+        public void FlashTaskbarFlagsTheWindowUntilStopped()
+        {
+            using (var form = new Form { Text = "FlashTestForm" })
+            {
+                form.Show();
+                Run("flashtaskbar 'FlashTestForm' 2");
+                Assert.True(Urgent(form));
+                Run("flashtaskbar 'FlashTestForm' 2 0");
+                Assert.False(Urgent(form));
             }
         }
 

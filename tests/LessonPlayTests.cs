@@ -63,17 +63,26 @@ namespace WindowsTutorial.Tests
             return ScriptHost.PumpUntil(() => { whileWaiting?.Invoke(); return menu.Visible && menu.Parser.Stopped; }, 8000);
         }
 
+        static Timer _answering;
+
         /// <summary>
         /// Answers the main menu's (modal) message boxes with OK from a timer, which runs inside
-        /// their modal loop; their texts go into the list.
+        /// their modal loop, once a box has been open for afterMs; their texts go into the list.
+        /// The timer of an earlier test stops.
         /// </summary>
-        static Timer AnswerMessageBoxes(System.Collections.Generic.List<string> texts)
+        static Timer AnswerMessageBoxes(System.Collections.Generic.List<string> texts, int afterMs = 0)
         {
-            var timer = new Timer { Interval = 20 };
+            _answering?.Dispose();
+            var timer = _answering = new Timer { Interval = 20 };
+            var seen = new System.Collections.Generic.Dictionary<Form, DateTime>();
             timer.Tick += (s, e) =>
             {
                 foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
                 {
+                    if (!seen.ContainsKey(box))
+                        seen[box] = DateTime.Now;
+                    if ((DateTime.Now - seen[box]).TotalMilliseconds < afterMs)
+                        continue;
                     texts.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
                     box.DialogResult = DialogResult.OK;
                 }
@@ -172,7 +181,8 @@ namespace WindowsTutorial.Tests
             using (var menu = ShowMenu(
                 "1.1", new[] { "$waitinterval 20", "play short.swf", "debug swf done", "playflash short.flv", "debug flv done",
                     "m = play long.flv", "pause 200", "stopflash", "debug stopped ?m.Success",
-                    "h = play mid.flv", "hideflash", "waitfor h", "debug hidden ?h.Success" },
+                    "h = play mid.flv", "hideflash", "waitfor h", "debug hidden ?h.Success",
+                    "s = play long.swf", "pause 200", "stopflash", "waitfor s", "debug swf stopped ?s.Success" },
                 "1.2", new[] { "play long.flv" }))
             {
                 var dir = Config.App.MovieFolder;
@@ -180,6 +190,7 @@ namespace WindowsTutorial.Tests
                 WriteFlv(Path.Combine(dir, "short.flv"), 0.3);
                 WriteFlv(Path.Combine(dir, "mid.flv"), 0.5);
                 WriteFlv(Path.Combine(dir, "long.flv"), 30);
+                WriteSwf(Path.Combine(dir, "long.swf"), 10, 300);
                 var boxes = new System.Collections.Generic.List<string>();
                 AnswerMessageBoxes(boxes);
                 var sw = System.Diagnostics.Stopwatch.StartNew();
@@ -196,6 +207,7 @@ namespace WindowsTutorial.Tests
                 Assert.Contains("stopped False", log);
                 Assert.True(hiddenPlaying);
                 Assert.Contains("hidden True", log);
+                Assert.Contains("swf stopped False", log);
 
                 // The slide menu's Stop ends a movie that plays.
                 Play(menu, 1);
@@ -256,6 +268,22 @@ namespace WindowsTutorial.Tests
                 Assert.True(WaitMenuBack(menu));
                 Assert.True(ScriptHost.PumpUntil(() => slide.IsDisposed, 3000));
                 Assert.Empty(boxes);
+            }
+        }
+
+        [Fact]
+        public void NothingOfAFailedLessonIsLeftWhenItsErrorIsAnsweredLate()
+        {
+            using (var menu = ShowMenu("1.1", new[] { "pause 100", "play nosuchclip.swf" }))
+            {
+                var boxes = new System.Collections.Generic.List<string>();
+                AnswerMessageBoxes(boxes, 1500);
+                Play(menu, 0);
+                var slide = menu.SlideMenu;
+                Assert.True(ScriptHost.PumpUntil(() => boxes.Count > 0, 5000));
+                Assert.StartsWith("Line 2: Could not find SWF movie file", boxes[0]);
+                Assert.True(ScriptHost.PumpUntil(() => menu.Visible && slide.IsDisposed
+                    && !Application.OpenForms.OfType<MovieBackgroundForm>().Any(), 3000));
             }
         }
 

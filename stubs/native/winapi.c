@@ -6,7 +6,7 @@
  * desktop. winmm's MCI keeps real per-alias state (open/play/pause/stop/seek/status)
  * with the position driven by the clock; nothing is sent to a sound device. A
  * "play ... notify" posts MM_MCINOTIFY to the callback window when play-back ends
- * (see "MM_MCINOTIFY" below).
+ * (see "MM_MCINOTIFY" below); FlashWindowEx sets the window's X11 urgency hint.
  * Strings come in as UTF-8 (Mono marshals CharSet.Ansi/Auto that way on Linux).
  * Build: gcc -shared -fPIC -O2 -o libwinapi.so winapi.c
  */
@@ -203,6 +203,28 @@ static void notify_end(Device *d, int status)
  * only for errors it reads while waiting for a reply, hence XSync after each send. */
 static int x_ignore_error(void *dpy, void *err, void *codes, int *ret) { *ret = 0; return 1; }
 
+/* A libX11 function, or NULL without libX11. */
+static void *x_sym(const char *name)
+{
+	static void *x;
+	if (!x) x = dlopen("libX11.so.6", RTLD_NOW | RTLD_LOCAL);
+	return x ? dlsym(x, name) : NULL;
+}
+
+/* A connection of this library's own, its errors dropped; NULL without libX11 or a display.
+ * Each thread that uses X opens its own (Xlib is not set up for threads here). */
+static void *x_open(void)
+{
+	void *(*open)(const char *) = (void *(*)(const char *))x_sym("XOpenDisplay");
+	XExtCodesBuf *(*addext)(void *) = (XExtCodesBuf *(*)(void *))x_sym("XAddExtension");
+	void *(*seterr)(void *, int, void *) = (void *(*)(void *, int, void *))x_sym("XESetError");
+	XExtCodesBuf *codes;
+	void *dpy;
+	if (!open || !addext || !seterr || !(dpy = open(NULL))) return NULL;
+	if ((codes = addext(dpy))) seterr(dpy, codes->extension, (void *)x_ignore_error);
+	return dpy;
+}
+
 static void x_post(const Notice *m)
 {
 	static void *dpy;
@@ -211,17 +233,11 @@ static void x_post(const Notice *m)
 	static int (*send)(void *, unsigned long, int, long, void *);
 	static int (*sync)(void *, int);
 	if (!tried) {
-		void *x = dlopen("libX11.so.6", RTLD_NOW | RTLD_LOCAL);
-		void *(*open)(const char *) = x ? (void *(*)(const char *))dlsym(x, "XOpenDisplay") : NULL;
-		unsigned long (*intern)(void *, const char *, int) = x ? (unsigned long (*)(void *, const char *, int))dlsym(x, "XInternAtom") : NULL;
-		XExtCodesBuf *(*addext)(void *) = x ? (XExtCodesBuf *(*)(void *))dlsym(x, "XAddExtension") : NULL;
-		void *(*seterr)(void *, int, void *) = x ? (void *(*)(void *, int, void *))dlsym(x, "XESetError") : NULL;
-		XExtCodesBuf *codes;
+		unsigned long (*intern)(void *, const char *, int) = (unsigned long (*)(void *, const char *, int))x_sym("XInternAtom");
 		tried = 1;
-		send = x ? (int (*)(void *, unsigned long, int, long, void *))dlsym(x, "XSendEvent") : NULL;
-		sync = x ? (int (*)(void *, int))dlsym(x, "XSync") : NULL;
-		if (!open || !intern || !addext || !seterr || !send || !sync || !(dpy = open(NULL))) return;
-		if ((codes = addext(dpy))) seterr(dpy, codes->extension, (void *)x_ignore_error);
+		send = (int (*)(void *, unsigned long, int, long, void *))x_sym("XSendEvent");
+		sync = (int (*)(void *, int))x_sym("XSync");
+		if (!intern || !send || !sync || !(dpy = x_open())) return;
 		atom = intern(dpy, "_SWF_PostMessageAtom", 0);
 	}
 	if (!dpy) return;
@@ -238,6 +254,54 @@ static void x_post(const Notice *m)
 	ev.c.l[3] = m->id;
 	send(dpy, m->hwnd, 0, 0, &ev); /* no event mask: to the client that made the window */
 	sync(dpy, 0);
+}
+
+/* ---------------- user32: FlashWindowEx ----------------
+ * The taskbar is the desktop's: a flashing window asks for attention the X11 way, with the
+ * urgency hint of its WM_HINTS set; FLASHW_STOP clears it. A form's Handle is Mono's client
+ * window inside the top-level one that carries WM_HINTS, so the hint goes on the nearest
+ * window up from it that has them. Returns 0: the caption was not drawn as active before. */
+
+#define FLASHW_STOP  0
+#define XUrgencyHint (1L << 8)
+
+typedef struct { uint32_t cbSize; void *hwnd; uint32_t dwFlags, uCount, dwTimeout; } FLASHWINFO;
+typedef struct { long flags; int input, initial_state; unsigned long icon_pixmap, icon_window;
+	int icon_x, icon_y; unsigned long icon_mask, window_group; } XWMHintsBuf;
+
+EXPORT int FlashWindowEx(const FLASHWINFO *fi)
+{
+	static void *dpy;
+	static int tried;
+	static XWMHintsBuf *(*get)(void *, unsigned long);
+	static int (*set)(void *, unsigned long, XWMHintsBuf *);
+	static int (*tree)(void *, unsigned long, unsigned long *, unsigned long *, unsigned long **, unsigned int *);
+	static int (*xfree)(void *);
+	static int (*sync)(void *, int);
+	unsigned long w, root, parent, *kids;
+	unsigned int n;
+	XWMHintsBuf *h = NULL;
+	if (!tried) {
+		tried = 1;
+		get = (XWMHintsBuf *(*)(void *, unsigned long))x_sym("XGetWMHints");
+		set = (int (*)(void *, unsigned long, XWMHintsBuf *))x_sym("XSetWMHints");
+		tree = (int (*)(void *, unsigned long, unsigned long *, unsigned long *, unsigned long **, unsigned int *))x_sym("XQueryTree");
+		xfree = (int (*)(void *))x_sym("XFree");
+		sync = (int (*)(void *, int))x_sym("XSync");
+		if (get && set && tree && xfree && sync) dpy = x_open();
+	}
+	if (!dpy || !fi) return 0;
+	for (w = (unsigned long)(uintptr_t)fi->hwnd; w && !(h = get(dpy, w)); w = parent == root ? 0 : parent) {
+		if (!tree(dpy, w, &root, &parent, &kids, &n)) break;
+		if (kids) xfree(kids);
+	}
+	if (!h) return 0;
+	if (fi->dwFlags == FLASHW_STOP) h->flags &= ~XUrgencyHint;
+	else h->flags |= XUrgencyHint;
+	set(dpy, w, h);
+	xfree(h);
+	sync(dpy, 0);
+	return 0;
 }
 
 /* Sends the queued notices and those of plays that reached their end; sleeps until the

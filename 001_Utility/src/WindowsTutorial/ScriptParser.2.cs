@@ -546,10 +546,13 @@ namespace WindowsTutorial
 		{
 			if (_movies.AnyPlaying)
 			{
+				// The wait is on the set's FLV, or on a SWF played alone; it is taken before
+				// closing a movie clears its State.
+				var movieWait = (_movies.Swf.IsPlaying && !_movies.Flv.IsPlaying ? _movies.Swf.State : _movies.Flv.State) as WaitInfo;
 				_movies.StopAll(closeWindow);
 				WriteLog("Stopping current movies...");
 
-				MarkMoviesComplete(_movies.Flv.State as WaitInfo, movieSuccess);
+				MarkMoviesComplete(movieWait, movieSuccess);
 			}
 		}
 

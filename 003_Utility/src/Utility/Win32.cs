@@ -73,7 +73,23 @@ namespace Utility
 		// used with textboxes, vertically centering line text.
 		[DllImport("user32", EntryPoint = "SendMessage", SetLastError=true)]
 		public static extern int SendMessageLineScroll(IntPtr hWnd, int wMsg, int scrollCharsHorizontal, int scrollLinesVertical);
+
+		// used to flash a window's taskbar button.
+		public const int FLASHW_STOP = 0;
+		public const int FLASHW_TRAY = 2;
+		[DllImport("user32.dll")]
+		public static extern bool FlashWindowEx(ref FLASHWINFO pwfi);
 		// structs
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct FLASHWINFO
+		{
+			public int cbSize;
+			public IntPtr hwnd;
+			public int dwFlags;
+			public int uCount;
+			public int dwTimeout;
+		}
 
 		/// <summary>
 		/// Provides the bounds of a rectangle that can be directly marshalled through to the

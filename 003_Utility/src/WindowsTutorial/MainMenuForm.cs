@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Utility.Forms;
 
@@ -313,9 +314,14 @@ namespace WindowsTutorial
         /// </summary>
         void LessonEnded(string error)
         {
-            if (SlideMenu != null && !SlideMenu.IsDisposed)
-                SlideMenu.StartExit();
+            var ended = SlideMenu;
+            if (ended != null && !ended.IsDisposed)
+                ended.StartExit();
             SlideMenu = null;
+            // Under Mono a modal box disables the other forms, and a disabled form ignores Close:
+            // the error waits until the ended lesson's slide menu and movie overlay have closed.
+            while (error != null && (ended != null && !ended.IsDisposed || Application.OpenForms.OfType<MovieBackgroundForm>().Any(f => f.IsFading)))
+                Application.DoEvents();
             Show();
             PlayMenuSound();
             Activate();

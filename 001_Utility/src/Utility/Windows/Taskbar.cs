@@ -3,8 +3,8 @@ using System.Windows.Forms;
 
 namespace Utility.Windows {
 	/// <summary>
-	/// Taskbar tabs of windows. This host has no taskbar: a tab stands for a form's ShowInTaskbar,
-	/// and only the program's own forms can be reached by handle.
+	/// Taskbar tabs of windows. Showing a tab stands for a form's ShowInTaskbar, so only the
+	/// program's own forms can be reached by handle there; flashing goes through user32.
 	/// </summary>
 	public static class Taskbar {
 		/// <summary>
@@ -21,9 +21,16 @@ namespace Utility.Windows {
 
 		/// <summary>
 		/// Flashes the window's taskbar tab <paramref name="count"/> times (or stops flashing when
-		/// <paramref name="flash"/> is false). With no taskbar on this host there is nothing to flash.
+		/// <paramref name="flash"/> is false).
 		/// </summary>
 		public static void FlashTaskbarTab(IntPtr hWnd, int count, bool flash) {
+			var info = new Win32.FLASHWINFO {
+				cbSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(Win32.FLASHWINFO)),
+				hwnd = hWnd,
+				dwFlags = flash ? Win32.FLASHW_TRAY : Win32.FLASHW_STOP,
+				uCount = count
+			};
+			Win32.FlashWindowEx(ref info);
 		}
 	}
 }
