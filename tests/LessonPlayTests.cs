@@ -105,9 +105,9 @@ namespace WindowsTutorial.Tests
                 "    ?result = \"six\"",
                 "else",
                 "    ?result = \"other\"",
-                "waitwin \"'pcAssistant MiniMenu'\" 3",
-                "ov = overlay [win \"'pcAssistant MiniMenu'\" 2,122,36,36] Red",
-                "magnify [win \"'pcAssistant MiniMenu'\" 2,122,36,36]",
+                "waitwin SlideMenuForm 3",
+                "ov = overlay [win SlideMenuForm 2,122,36,36] Red",
+                "magnify [win SlideMenuForm 2,122,36,36]",
                 "message \"Count: ?count\"",
                 "debug done ?result" }))
             {

@@ -97,7 +97,7 @@ namespace WindowsTutorial.Tests
         {
             var home = Path.Combine(Path.GetTempPath(), "wt-cfg-" + Guid.NewGuid().ToString("N"));
             RunProgram(home, () => Config.App.MenuSizePercent = 42);
-            var file = Directory.GetFiles(home, "pcAssistant.cfg", SearchOption.AllDirectories).Single();
+            var file = Directory.GetFiles(home, "*.cfg", SearchOption.AllDirectories).Single();
             Assert.Contains(">42</MenuSizePercent>", File.ReadAllText(file));
             Assert.Equal(42, RunProgram(home, () => AppDomain.CurrentDomain.SetData("result", Config.App.MenuSizePercent)));
         }
