@@ -181,7 +181,7 @@ namespace ManagedWinapi
             }
             if (async)
             {
-                Keys modifier = KeyState.ModifierOf(code);
+                Keys modifier = KeyCombination.ModifierOf(code);
                 if (modifier != Keys.None)
                     return (Control.ModifierKeys & modifier) != 0;
             }
@@ -357,22 +357,10 @@ namespace ManagedWinapi
                 return Down.Contains(code);
         }
 
-        /// <summary>The modifier flag of a modifier key (either side), or None.</summary>
-        internal static Keys ModifierOf(Keys code)
-        {
-            switch (code)
-            {
-                case Keys.ShiftKey: case Keys.LShiftKey: case Keys.RShiftKey: return Keys.Shift;
-                case Keys.ControlKey: case Keys.LControlKey: case Keys.RControlKey: return Keys.Control;
-                case Keys.Menu: case Keys.LMenu: case Keys.RMenu: return Keys.Alt;
-                default: return Keys.None;
-            }
-        }
-
         /// <summary>The key that stands for both sides of a modifier or Windows key, or None.</summary>
         private static Keys GenericOf(Keys code)
         {
-            switch (ModifierOf(code))
+            switch (KeyCombination.ModifierOf(code))
             {
                 case Keys.Shift: return Keys.ShiftKey;
                 case Keys.Control: return Keys.ControlKey;

@@ -259,7 +259,7 @@ namespace WindowsTutorial
 		}
 
 		/// <summary>The modifier flag of a modifier key (either side), or None.</summary>
-		private static Keys ModifierOf(Keys key)
+		internal static Keys ModifierOf(Keys key)
 		{
 			switch (key)
 			{
