@@ -628,7 +628,9 @@ namespace Utility.Accessibility {
 							if (charTest.IsMatch(item.Class)) sb.AppendFormat("{{{0}}} ", item.Class);
 							else sb.AppendFormat("{0} ", item.Class);
 						}
-						sb.AppendFormat("'{0}'", item.Name);
+						string itemName = item.Name;
+						if (itemName.Contains("'")) sb.AppendFormat("\"{0}\"", itemName);
+						else sb.AppendFormat("'{0}'", itemName);
 
 						string val;
 						foreach (string name in otherProps) {
@@ -1080,8 +1082,16 @@ namespace Utility.Accessibility {
 			bool loop = true;
 			bool childSearch = true;
 			if (continueFromPriorSearch != null && continueFromPriorSearch != searchRoot) {
-				ae = continueFromPriorSearch;
-				childSearch = false;
+				if (singleScope == SearchScope.Self) {
+					// Self comes after ancestors but before siblings and descendants, so the item
+					// itself is still pending only when the prior match was one of its ancestors.
+					AutomationElement a = nav.GetParent(searchRoot);
+					while (a != null && a != continueFromPriorSearch) a = nav.GetParent(a);
+					if (a == null) return false;
+				} else {
+					ae = continueFromPriorSearch;
+					childSearch = false;
+				}
 			}
 			do {
 				if (ElementWasDestroyed(ae)) throw new ElementSearchException("A search node was destroyed during the search.");
@@ -1145,7 +1155,7 @@ namespace Utility.Accessibility {
 				if (kvp.Key == "#") continue;
 				
 				pv = GetProp(item, ref ae, kvp.Key, ref props);
-				if (!IsValMatch(pv, kvp.Value)) return false;
+				if (pv == null || !IsValMatch(pv, kvp.Value)) return false;
 			}
 
 			return true;
