@@ -261,9 +261,9 @@ namespace Utility
             {
                 endIndex = commandLine.IndexOfAny(" \t".ToCharArray());
             }
-            // When no end marker is found, the length + 1 makes Substring run to the end of the
-            // string for the quoted case, where startIndex is 1.
-            if (endIndex == -1) endIndex = commandLine.Length + 1;
+            // When no end marker is found, the length makes Substring run to the end of the
+            // string in both the quoted and the unquoted case.
+            if (endIndex == -1) endIndex = commandLine.Length;
             return commandLine.Substring(startIndex, endIndex - startIndex);
         }
 
