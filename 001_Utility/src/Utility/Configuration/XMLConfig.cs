@@ -52,9 +52,9 @@ namespace Utility.Configuration
 		string _savePath = null;
 		public string SavePath
 		{
-			// Without an explicit save path, writes go to the last load path. With the default
-			// list, that is the file beside the executable.
-			get { return _savePath ?? (LoadPaths.NotEmpty() ? LoadPaths.LastOrDefault() : DefaultPath); }
+			// Without an explicit save path, writes go to the first load path, which loading
+			// searches before any other. With the default list, that is the app-data file.
+			get { return _savePath ?? (LoadPaths.NotEmpty() ? LoadPaths.FirstOrDefault() : DefaultPath); }
 			set { _savePath = value; }
 		}
 		
@@ -220,7 +220,8 @@ namespace Utility.Configuration
 		public T Load<T>(string section, Type[] requiredTypes)
 			where T : new()
 		{
-			T o = (T)Load(typeof(T), section, requiredTypes);
+			object raw = Load(typeof(T), section, requiredTypes);
+			T o = raw == null ? default(T) : (T)raw;
 			if(o == null)
 			{
 				// When nothing was found, a fresh T replaces null for reference types, so callers
