@@ -81,7 +81,7 @@ namespace Utility
         }
         public PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            return GetProperties();
+            return FilterByAttributes(GetProperties(), attributes);
         }
 
         public PropertyDescriptorCollection GetProperties()
