@@ -34,17 +34,17 @@ namespace Utility
 
         #region Generic Creators
 
-        public static DelayedCall Create<TReturn, T1, T2, T3>(Func<TReturn, T1, T2, T3> action, T1 arg1, T2 arg2, T3 arg3)
+        public static DelayedCall Create<TReturn, T1, T2, T3>(Func<T1, T2, T3, TReturn> action, T1 arg1, T2 arg2, T3 arg3)
         {
             return new DelayedCall((Delegate)action, new object[] { arg1, arg2, arg3 });
         }
 
-        public static DelayedCall Create<TReturn, T1, T2>(Func<TReturn, T1, T2> action, T1 arg1, T2 arg2)
+        public static DelayedCall Create<TReturn, T1, T2>(Func<T1, T2, TReturn> action, T1 arg1, T2 arg2)
         {
             return new DelayedCall((Delegate)action, new object[] { arg1, arg2 });
         }
 
-        public static DelayedCall Create<TReturn, T>(Func<TReturn, T> action, T arg)
+        public static DelayedCall Create<TReturn, T>(Func<T, TReturn> action, T arg)
         {
             return new DelayedCall((Delegate)action, new object[] { arg });
         }
