@@ -87,7 +87,10 @@ namespace Utility
         {
             // Registration is global for the process and applies to the type passed and, through
             // TypeDescriptor, to matching instances.
-            TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(DictionaryConverter)));
+            if (type is Type t)
+                TypeDescriptor.AddAttributes(t, new TypeConverterAttribute(typeof(DictionaryConverter)));
+            else
+                TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(DictionaryConverter)));
         }
 
         public static void RegisterAllDictionaries()
@@ -149,7 +152,10 @@ namespace Utility
 
         public static void Register(object type)
         {
-            TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(DictionaryConverter<K, V>)));
+            if (type is Type t)
+                TypeDescriptor.AddAttributes(t, new TypeConverterAttribute(typeof(DictionaryConverter<K, V>)));
+            else
+                TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(DictionaryConverter<K, V>)));
         }
 
         internal static void RegisterDictionary()

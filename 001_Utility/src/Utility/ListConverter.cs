@@ -86,7 +86,10 @@ namespace Utility
 
         public static void Register(object type)
         {
-            TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(ListConverter)));
+            if (type is Type t)
+                TypeDescriptor.AddAttributes(t, new TypeConverterAttribute(typeof(ListConverter)));
+            else
+                TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(ListConverter)));
         }
 
         public static void RegisterAllLists()
@@ -139,7 +142,10 @@ namespace Utility
 
         public static void Register(object type)
         {
-            TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(ListConverter<T>)));
+            if (type is Type t)
+                TypeDescriptor.AddAttributes(t, new TypeConverterAttribute(typeof(ListConverter<T>)));
+            else
+                TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(ListConverter<T>)));
         }
 
         public static void RegisterList()
