@@ -51,6 +51,7 @@ namespace Utility.Forms
             // Centring runs on load because the owner is only known once Show or ShowDialog has
             // been called.
             CheckStartPosition();
+            base.OnLoad(e);
         }
 
         private void btnCopy_Click(object sender, EventArgs e)
@@ -564,6 +565,7 @@ namespace Utility.Forms
             DialogIcon = icon;
 
             _buttons = buttons;
+            _buttonsOkay = false;
             _defaultButton = defaultButton;
             // The dictionary passed in becomes the map itself. Later SetButtonText calls write
             // into the caller's dictionary.
