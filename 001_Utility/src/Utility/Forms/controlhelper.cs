@@ -68,11 +68,11 @@ namespace Utility.Forms
 			else if (0 != ((posFlags & RelativeLayout.EndsAtLeftSide)))
 				c.Left = r2.Left - margin2.Left + margin.Left;
 			else if (0 != ((posFlags & RelativeLayout.StartsAtRightSide)))
-				c.Left = r2.Right - margin2.Right + margin.Right - c.Width;
+				c.Left = r2.Right + margin2.Right - margin.Right - c.Width;
 			else if (0 != ((posFlags & RelativeLayout.OccupiesLeftSide)))
 				c.Left = parentP.Left + margin.Left;
 			else if (0 != ((posFlags & RelativeLayout.OccupiesRightSide)))
-				c.Left = c.Parent.Width - parentP.Right - margin.Right - c.Width;
+				c.Left = c.Parent.ClientSize.Width - parentP.Right - margin.Right - c.Width;
 			else if (0 != ((posFlags & RelativeLayout.OccupiesHorizontal)))
 				c.Left = r2.Left + (r2.Width + margin2.Horizontal - c.Width - margin.Horizontal) / 2;
          
@@ -84,11 +84,11 @@ namespace Utility.Forms
 			else if (0 != ((posFlags & RelativeLayout.Extended)))
 				c.Top = r2.Top - margin2.Top + margin.Top;
 			else if (0 != ((posFlags & RelativeLayout.Collapsed)))
-				c.Top = r2.Bottom - margin2.Bottom + margin.Bottom - c.Height;
+				c.Top = r2.Bottom + margin2.Bottom - margin.Bottom - c.Height;
 			else if (0 != ((posFlags & RelativeLayout.OccupiesAbove)))
 				c.Top = parentP.Top + margin.Top;
 			else if (0 != ((posFlags & RelativeLayout.OccupiesBelow)))
-				c.Top = c.Parent.Height - parentP.Bottom - margin.Bottom - c.Height;
+				c.Top = c.Parent.ClientSize.Height - parentP.Bottom - margin.Bottom - c.Height;
 			else if (0 != ((posFlags & RelativeLayout.OccupiesVertical)))
 				c.Top = r2.Top + (r2.Height + margin2.Vertical - c.Height - margin.Vertical) / 2;
 		}
