@@ -125,7 +125,7 @@ namespace Utility.IO
 		
 		public override int GetHashCode()
 		{
-			return _path.GetHashCode();
+			return _path.ToLower().GetHashCode();
 		}
 		
 		public static bool operator==(ExpandablePath p1, ExpandablePath p2)

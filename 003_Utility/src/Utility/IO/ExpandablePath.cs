@@ -163,12 +163,11 @@ namespace Utility.IO
 		}
 
 		/// <summary>
-		/// The hash uses the raw case-sensitive text while equality ignores case and expansion, so
-		/// equal paths can hash differently.
+		/// The hash uses the raw text ignoring case, as equality does.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return _path.GetHashCode();
+			return _path.ToLower().GetHashCode();
 		}
 
 		public static bool operator ==(ExpandablePath p1, ExpandablePath p2)
