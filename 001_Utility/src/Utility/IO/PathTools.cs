@@ -36,8 +36,8 @@ namespace Utility.IO
 			DirSeparators = new char[2] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
 		}
 		public static string GetSpecialFolder(SpecialFolders folder) {
-			StringBuilder sb = new StringBuilder();
-			// The buffer is created with no explicit capacity and the return code is ignored, so a
+			StringBuilder sb = new StringBuilder(260);
+			// The buffer is sized to MAX_PATH and the return code is ignored, so a
 			// failed lookup yields whatever the builder holds rather than an exception.
 			SHGetFolderPath(IntPtr.Zero, (int)folder, IntPtr.Zero, 0, sb);
 			return sb.ToString();
@@ -254,8 +254,8 @@ namespace Utility.IO
 			if(hasSlash) path = RemoveSlash(path);
 			switch(part) {
 			case PathPart.Name:
-				// This calls the public GetFileName, which calls back into GetPart.
-				result = GetFileName(path);
+				// The name is taken from the path with any trailing separator already removed.
+				result = Path.GetFileName(path);
 				break;
 			case PathPart.BaseName:
 				result = Path.GetFileNameWithoutExtension(path);
