@@ -109,6 +109,7 @@ namespace Utility
         /// </summary>
         public static double FixedPrecision(this double value, int precisionDigits)
         {
+            if (value == 0) return 0;
             double mantissa = value.Mantissa()*Math.Pow(10, precisionDigits - 1);
             mantissa = mantissa.ToInt();
             mantissa *= Math.Pow(10, value.Exponent() - precisionDigits + 1);
@@ -117,6 +118,7 @@ namespace Utility
 
         public static double FixedPrecision(this double value, int precisionDigits, RoundMethod roundingMethod)
         {
+            if (value == 0) return 0;
             double mantissa = value.Mantissa() * Math.Pow(10, precisionDigits - 1);
             mantissa = mantissa.ToInt(roundingMethod);
             mantissa *= Math.Pow(10, value.Exponent() - precisionDigits + 1);

@@ -137,6 +137,7 @@ namespace Utility
         {
             // 1234.5 with 3 digits: mantissa 1.2345 * 100 = 123.45, rounds to 123, times
             // 10^(3-3+1) gives 1230.
+            if (value == 0) return 0;
             double newValue = value.Mantissa() * Math.Pow(10, precisionDigits - 1);
             newValue = newValue.ToInt();
             newValue *= Math.Pow(10, value.Exponent() - precisionDigits + 1);
@@ -149,6 +150,7 @@ namespace Utility
         /// </summary>
         public static double FixedPrecision(this double value, int precisionDigits, RoundMethod roundingMethod)
         {
+            if (value == 0) return 0;
             double newValue = value.Mantissa() * Math.Pow(10, precisionDigits - 1);
             newValue = newValue.ToInt(roundingMethod);
             newValue *= Math.Pow(10, value.Exponent() - precisionDigits + 1);
