@@ -178,8 +178,8 @@ namespace Utility
 
         /// <summary>
         /// Reads bytes until a Cr immediately followed by a Lf is found. A Cr or Lf that is not
-        /// part of such a pair is treated as real data. The CrLf itself is not included in the
-        /// returned byte array.
+        /// part of such a pair is treated as real data. The CrLf itself is included in the returned
+        /// byte array only with includeCrLf.
         /// </summary>
         /// <param name="atEndOfStream">
         /// Set to true on exit if the last read byte (according to 'totalBytesRead'),
@@ -223,18 +223,23 @@ namespace Utility
                 ++totalBytesRead;
             }
 
-            // totalBytesRead stops at maxReadCount, so the > test is true only at EOS. A stop
-            // caused by the limit writes nothing extra, and b1 and b2 are dropped.
-            if (atEndOfStream || totalBytesRead > maxReadCount)
+            // totalBytesRead stops at maxReadCount. A stop caused by the limit writes both
+            // pending bytes b1 and b2, unless they form a CrLf; a CrLf is written with includeCrLf.
+            if (atEndOfStream)
                 // then we didn't reach a CRLF
                 // but we did reach the end of the stream
                 // so we append the final character which was read but never written
                 // to the outputString
 
+                outputString.WriteByte(b1);
+            else if (includeCrLf || totalBytesRead >= maxReadCount && !(b1 == 0xD && b2 == 0xA))
+            {
                 // or, the reason we did not reach a CRLF was because we hit the max read count
-                // we thusly append the final byte we read or else it is lost and not included in
-                // outputString
-                outputString.WriteByte(atEndOfStream ? b1 : b2);
+                // we thusly append the two pending bytes we read or else they are lost and not
+                // included in outputString
+                outputString.WriteByte(b1);
+                outputString.WriteByte(b2);
+            }
 
             return outputString.ToArray();
         }
