@@ -38,7 +38,9 @@ namespace Utility
         /// </summary>
         public static bool StartsWith(this string s, char find, bool ignoreCase)
         {
-            // Both characters are uppercased with the invariant culture whatever ignoreCase holds.
+            // With ignoreCase, both characters are uppercased with the invariant culture.
+            if (!ignoreCase)
+                return s.NotEmpty() && s[0] == find;
             return s.NotEmpty() && Char.ToUpperInvariant(s[0]) == Char.ToUpperInvariant(find);
         }
 
