@@ -33,19 +33,19 @@ namespace Utility
 
 		public bool Equals(Tuple<T1, T2> obj)
 		{
-			// The items are compared with their own Equals, so a null Item1 or Item2 on this side
-			// throws. A null on the other side only compares as unequal.
+			// The items are compared with the default equality comparer, so a null item on
+			// either side compares without throwing.
 			if (obj == null)
 				return false;
 			else
-				return (Item1.Equals(obj.Item1) && Item2.Equals(obj.Item2));
+				return (EqualityComparer<T1>.Default.Equals(Item1, obj.Item1) && EqualityComparer<T2>.Default.Equals(Item2, obj.Item2));
 		}
 
 		public override int GetHashCode()
 		{
 			// XOR makes the hash order-blind. (1, 2) and (2, 1) hash alike, and equal items give
 			// 0, since a ^ a = 0.
-			return Item1.GetHashCode() ^ Item2.GetHashCode();
+			return EqualityComparer<T1>.Default.GetHashCode(Item1) ^ EqualityComparer<T2>.Default.GetHashCode(Item2);
 		}
 		#endregion
 
@@ -87,12 +87,12 @@ namespace Utility
 			if (obj == null)
 				return false;
 			else
-				return (Item1.Equals(obj.Item1) && Item2.Equals(obj.Item2) && Item3.Equals(obj.Item3));
+				return (EqualityComparer<T1>.Default.Equals(Item1, obj.Item1) && EqualityComparer<T2>.Default.Equals(Item2, obj.Item2) && EqualityComparer<T3>.Default.Equals(Item3, obj.Item3));
 		}
 
 		public override int GetHashCode()
 		{
-			return Item1.GetHashCode() ^ Item2.GetHashCode() ^ Item3.GetHashCode();
+			return EqualityComparer<T1>.Default.GetHashCode(Item1) ^ EqualityComparer<T2>.Default.GetHashCode(Item2) ^ EqualityComparer<T3>.Default.GetHashCode(Item3);
 		}
 
 		#endregion
@@ -138,14 +138,14 @@ namespace Utility
 			if (obj == null)
 				return false;
 			else
-				return (Item1.Equals(obj.Item1) && Item2.Equals(obj.Item2) &&
-					Item3.Equals(obj.Item3) && Item4.Equals(obj.Item4));
+				return (EqualityComparer<T1>.Default.Equals(Item1, obj.Item1) && EqualityComparer<T2>.Default.Equals(Item2, obj.Item2) &&
+					EqualityComparer<T3>.Default.Equals(Item3, obj.Item3) && EqualityComparer<T4>.Default.Equals(Item4, obj.Item4));
 		}
 
 		public override int GetHashCode()
 		{
-			return Item1.GetHashCode() ^ Item2.GetHashCode() ^
-				Item3.GetHashCode() ^ Item4.GetHashCode();
+			return EqualityComparer<T1>.Default.GetHashCode(Item1) ^ EqualityComparer<T2>.Default.GetHashCode(Item2) ^
+				EqualityComparer<T3>.Default.GetHashCode(Item3) ^ EqualityComparer<T4>.Default.GetHashCode(Item4);
 		}
 
 		#endregion
@@ -212,9 +212,9 @@ namespace Utility
 			{
 				for (int i = 0; i < _items.Length; i++)
 				{
-					// Each slot is compared with its own Equals, so a slot that was never set
-					// holds null and this call throws instead of returning false.
-					if (!this._items[i].Equals(obj._items[i]))
+					// Slots are compared with the static object.Equals, so a slot that was never
+					// set holds null and compares without throwing.
+					if (!object.Equals(this._items[i], obj._items[i]))
 						return false;
 				}
 				return true;
@@ -225,9 +225,9 @@ namespace Utility
 		{
 			int hash = 0;
 			// XOR of the slot hashes, with 0 as the start value for an empty array. Equal values
-			// in two slots cancel out, and a null slot throws here.
+			// in two slots cancel out, and a null slot adds 0.
 			for (int i = 0; i < _items.Length; i++)
-				hash ^= this._items[i].GetHashCode();
+				hash ^= EqualityComparer<object>.Default.GetHashCode(this._items[i]);
 			return hash;
 		}
 
@@ -604,18 +604,18 @@ namespace Utility
 		public void Add(T value)
 		{
 			value.Parent = _self;
-			// The child takes the parent's cached root, which may still be null. A root cached on
-			// a child before it was added is not replaced, so a subtree that is moved keeps its
-			// old root.
-			value._root = _root;
+			// The child and all its descendants take the parent's cached root, which may still be
+			// null, so a subtree that is moved drops its old root.
+			Traverse(value, n => n._root = _root);
 			_children.Add(value);
 		}
 		public void Add(IEnumerable<T> range)
 		{
+			range = range.ToList();
 			foreach (var item in range)
 			{
 				item.Parent = _self;
-				item._root = _root;
+				Traverse(item, n => n._root = _root);
 			}
 			_children.AddRange(range);
 		}
@@ -788,10 +788,16 @@ namespace Utility
 		public void Add(TreeList<T> value)
 		{
 			value.Parent = this;
-			// The child copies the parent's cached root, which may still be null. A value that is
-			// already set on the child stays as it is.
-			value._root = this._root;
+			// The child and its descendants copy the parent's cached root, which may still be
+			// null, replacing any value already set on them.
+			SetSubtreeRoot(value, this._root);
 			_children.Add(value);
+		}
+		private static void SetSubtreeRoot(TreeList<T> node, TreeList<T> root)
+		{
+			node._root = root;
+			foreach (var child in node._children)
+				SetSubtreeRoot(child, root);
 		}
 		public TreeList<T> Add(T value)
 		{
