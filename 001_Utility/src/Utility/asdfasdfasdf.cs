@@ -190,13 +190,13 @@ namespace Utility
         }
 
         /// <summary>
-        /// This is true only when the current value already equals the default, and def.Equals
+        /// This is true only when the current value differs from the default, and def.Equals
         /// throws if the default is null.
         /// </summary>
         public override bool CanResetValue(object component)
         {
             if (GetDefaultValue(out var def))
-                return def.Equals(GetValue(component));
+                return !def.Equals(GetValue(component));
             else
                 return false;
         }
