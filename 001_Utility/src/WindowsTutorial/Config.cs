@@ -66,7 +66,11 @@ namespace WindowsTutorial
             f.WriteDefaultMembers = true;
             // Paths are saved without the full path appended.
             App.AppendFullPath = false;
-            f.Save(allobjs);
+            try {
+                f.Save(allobjs);
+            } finally {
+                App.AppendFullPath = true;
+            }
         }
 
         public static void ConfigUpdated() {
