@@ -391,8 +391,9 @@ namespace WindowsTutorial {
         }
         private void AppForm_FormClosed(object sender, FormClosedEventArgs e) {
             Debug.Print("Exit movie app");
-            if (Application.OpenForms.Count == 0)
-                Application.Exit();
+            foreach (Form f in Application.OpenForms)
+                if (f != sender && !f.InvokeRequired) return;
+            Application.ExitThread();
         }
         private void FlashCanvas_MouseLeave(object sender, EventArgs e) {
             var fc = sender as FlashCanvas;
