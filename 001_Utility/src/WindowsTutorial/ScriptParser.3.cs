@@ -659,6 +659,7 @@ namespace WindowsTutorial
 
                 }
                 else if (waitResult.Line == null) waitResult.Line = currentLine;
+                var gotoWait = waitResult;
                 if (wName.NotEmpty()) //else simply let the wait expire completely.
                 {
                     if (GetVarSimple(wName,null) is WaitInfo)
@@ -679,9 +680,9 @@ namespace WindowsTutorial
                 // A wait goto is attached to the wait and also becomes a background wait.
                 if (_parseInfo.WaitGotoLabel.NotEmpty())
                 {
-                    if (waitResult.Goto != null) throw new TutorialException("Cannot use WaitGoto for a wait condition that already uses GoTo internally.", TutorialError.Syntax);
-                    waitResult.Goto = GetLabel(_parseInfo.WaitGotoLabel, true, currentLine);
-                    AddWaitCondition(waitResult);
+                    if (gotoWait.Goto != null) throw new TutorialException("Cannot use WaitGoto for a wait condition that already uses GoTo internally.", TutorialError.Syntax);
+                    gotoWait.Goto = GetLabel(_parseInfo.WaitGotoLabel, true, currentLine);
+                    if (waitResult != null) AddWaitCondition(waitResult);
                     waitResult = null;
                     _parseInfo.WaitGotoLabel = null;
                 }
