@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -561,7 +562,7 @@ namespace WindowsTutorial
                         waitResult = new WaitInfo() { WaitType = WaitType.Delay };
                         // The pause time is used as given; timeout below multiplies its value by
                         // 1000.
-                        waitResult.SetTimeout(double.Parse(replaceVars(argsA[0])));                        
+                        waitResult.SetTimeout(double.Parse(replaceVars(argsA[0]), CultureInfo.InvariantCulture));                        
                         break;
                     case "delay":                                    
                         if (_parseInfo.BeginWaitName.IsEmpty()) _parseInfo.BeginWaitName = "$delay";
@@ -570,13 +571,13 @@ namespace WindowsTutorial
                         // Anything after the first space is stored, trimmed, to run when the delay
                         // completes.
                         args.Divide(" ", out ts1, out ts2);
-                        waitResult.SetTimeout(double.Parse(replaceVars(ts1)));
+                        waitResult.SetTimeout(double.Parse(replaceVars(ts1), CultureInfo.InvariantCulture));
                         waitResult.RunOnComplete = ts2.Trim();
                         break;
                     case "timeout":
                         if (_parseInfo.BeginWaitName.IsEmpty()) _parseInfo.BeginWaitName = "$timeout";
                         waitResult = new WaitInfo() { WaitType = WaitType.TimeOut };
-                        waitResult.SetTimeout(1000*double.Parse(replaceVars(argsA[0])));                        
+                        waitResult.SetTimeout(1000*double.Parse(replaceVars(argsA[0]), CultureInfo.InvariantCulture));                        
                         waitResult.Goto = GetLabel(replaceVars(argsA[1]), true, currentLine);
                         break;
                     case "waitwhile":

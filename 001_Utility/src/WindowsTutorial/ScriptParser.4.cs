@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Xml.XPath;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Globalization;
 using Utility;
 
 namespace WindowsTutorial
@@ -31,10 +32,10 @@ namespace WindowsTutorial
                     // Whole numbers stay int, so they can serve as indexes and as "%" operands.
                     // Anything else is parsed as double.
                     int i;
-                    if (int.TryParse(e.Value, out i))
+                    if (int.TryParse(e.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
                         return i;
                     else
-                        return double.Parse(e.Value);
+                        return double.Parse(e.Value, CultureInfo.InvariantCulture);
 
                 case TokenType.String:
                     return ReplaceScriptVars(e.Value);
@@ -319,7 +320,7 @@ namespace WindowsTutorial
                     return Cast<double>(lhs) + Cast<double>(rhs);
             }
             catch { }
-            return lhs.ToString() + rhs.ToString();
+            return string.Concat(lhs, rhs);
         }
 
 

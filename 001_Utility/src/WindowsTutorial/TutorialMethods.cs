@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -2694,7 +2695,7 @@ namespace WindowsTutorial
 							break;
 						case "o":
 						case "opacity":
-							Opacity = double.Parse(value);
+							Opacity = double.Parse(value, CultureInfo.InvariantCulture);
 							break;
 						case "c":
 						case "color":
@@ -2977,7 +2978,7 @@ namespace WindowsTutorial
 							break;
 						case "d":
 						case "delay":
-							DelayBeforeStart = float.Parse(value);
+							DelayBeforeStart = float.Parse(value, CultureInfo.InvariantCulture);
 							break;
 						case "v":
 						case "verify":
@@ -3451,7 +3452,7 @@ namespace WindowsTutorial
 			{
 				// The text is in seconds, and empty means no timeout. For example, "2.5" gives
 				// 2500 ms.
-				Timeout = (float.Parse(timeText.IfEmpty("0")) * 1000f).ToInt();
+				Timeout = (float.Parse(timeText.IfEmpty("0"), CultureInfo.InvariantCulture) * 1000f).ToInt();
 			}
 
 			public int Interval
