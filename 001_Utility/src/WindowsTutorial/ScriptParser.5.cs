@@ -585,10 +585,8 @@ namespace WindowsTutorial
                     }
                     catch
                     {
-                        // An item that fails while being read adds nothing: the Empty bounds are
-                        // dropped by the union step below only when rect is still empty; otherwise
-                        // they are unioned in.
-                        bounds = Rectangle.Empty;
+                        // An item that fails while being read adds nothing and is skipped.
+                        continue;
                     }
                 }
                 else
