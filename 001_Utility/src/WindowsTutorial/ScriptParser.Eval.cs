@@ -129,7 +129,7 @@ namespace WindowsTutorial
 						// This splits a backslash-separated Start menu path and descends one tree
 						// level per part. For example, "Accessories\Paint" finds Accessories, then
 						// Paint under it.
-						string[] pathParts = path.Split('\\');
+						string[] pathParts = path == null ? new string[0] : path.Split('\\');
 						string previousPath = string.Empty;
 						foreach (string p in pathParts)
 						{
