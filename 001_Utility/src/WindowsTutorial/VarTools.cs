@@ -309,8 +309,9 @@ namespace WindowsTutorial
 						score += 120;
 					else if(param.IsAssignableFrom(argTypes[j]))
 						score += 110;
-					else if(TypeDescriptor.GetConverter(param).CanConvertFrom(argTypes[j]) ||
-					        TypeDescriptor.GetConverter(argTypes[j]).CanConvertTo(param))
+					else if(argTypes[j] != null &&
+					        (TypeDescriptor.GetConverter(param).CanConvertFrom(argTypes[j]) ||
+					         TypeDescriptor.GetConverter(argTypes[j]).CanConvertTo(param)))
 						score += 105;
 					
 					// Checked after each argument, but sums only grow, so the candidate with the
