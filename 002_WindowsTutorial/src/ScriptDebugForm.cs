@@ -1141,7 +1141,7 @@ namespace WindowsTutorial
             {
                 count = _includedText.Count;
                 var includes =
-                    FindAllMatches(@"^\$include\s+(""?)(?<main>.+)\1", _includedText);
+                    FindAllMatches(@"^\$include\s+(""?)(?<main>[^\r]+)\1", _includedText);
                 foreach (var i in includes)
                 {
                     string path = i;
