@@ -676,9 +676,9 @@ namespace Utility.Configuration {
         private void SerializeProp(XmlTextWriter tw, object obj, PropInfo pi) {
             var pd = pi.Prop;
 
-            // Only an attribute that forbids inclusion is looked up here. Otherwise the usual
+            // An XmlAllowInclude attribute decides inclusion when present. Otherwise the usual
             // read-only, hidden and XmlIgnore rules decide.
-            var xai = pd.Attributes.FindOfType<XmlAllowIncludeAttribute>(a => !a.Allowed);
+            var xai = pd.Attributes.FindOfType<XmlAllowIncludeAttribute>();
 
             if (xai != null) {
                 if (!xai.Allowed) return;
@@ -744,7 +744,7 @@ namespace Utility.Configuration {
             if (xea != null && xea.ElementName.NotEmpty()) elemName = xea.ElementName;
             else if (UseDisplayNames && pd.DisplayName.NotEmpty()) {
                 // A display name is used only when spaces-to-underscores makes it a valid XML
-                // name. VerifyName throws otherwise rather than returning null.
+                // name. Otherwise the property name is used.
                 elemName = GetSafeElementName(pd.DisplayName, true) ?? pd.Name;
             }
             else elemName = pd.Name;
@@ -756,7 +756,11 @@ namespace Utility.Configuration {
             if (onlyReplaceSpaces) {
                 displayName = displayName.Replace(' ', '_');
 
-                return XmlConvert.VerifyName(displayName);
+                try {
+                    return XmlConvert.VerifyName(displayName);
+                } catch (XmlException) {
+                    return null;
+                }
             } else return XmlConvert.EncodeLocalName(displayName);
         }
 
@@ -837,7 +841,7 @@ namespace Utility.Configuration {
             var elemName = "item";
             var prop = pi.Prop;
 
-            var writeTypeAttr = prop.Attributes.FindOfType<XmlExplicitListItemTypeAttribute>() != null;
+            var writeTypeAttr = prop != null && prop.Attributes.FindOfType<XmlExplicitListItemTypeAttribute>() != null;
             var xaa = pi.FindArrayAttr();
 
             if (xaa != null && xaa.ElementName.NotEmpty()) elemName = xaa.ElementName;
