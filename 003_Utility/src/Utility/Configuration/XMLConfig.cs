@@ -90,9 +90,9 @@ namespace Utility.Configuration
         /// </summary>
         public string SavePath
 		{
-			// With no explicit save path, the last load path wins; the default list ends with the
-			// file beside the executable.
-			get { return _savePath ?? (LoadPaths != null && LoadPaths.NotEmpty() ? LoadPaths.LastOrDefault() : DefaultPath); }
+			// With no explicit save path, the first load path wins, since loading searches that
+			// path before any other.
+			get { return _savePath ?? (LoadPaths != null && LoadPaths.NotEmpty() ? LoadPaths.FirstOrDefault() : DefaultPath); }
 			set { _savePath = value; }
 		}
 
@@ -263,7 +263,8 @@ namespace Utility.Configuration
 
 		public T Load<T>(string section, Type[] requiredTypes) where T : new()
 		{
-			T loadedObj = (T)Load(typeof(T), section, requiredTypes);
+			object raw = Load(typeof(T), section, requiredTypes);
+			T loadedObj = raw == null ? default(T) : (T)raw;
 			if (loadedObj == null)
 			{
 				// For reference types default(T) is null, so a missing section yields a new T;
