@@ -149,6 +149,8 @@ namespace Utility.Configuration
 				// serializer to throw an exception)
 				if (reader.NodeType == XmlNodeType.EndElement && reader.Depth == parentLevel)
 					reader.ReadEndElement();
+				else if (reader.NodeType == XmlNodeType.Element && reader.IsEmptyElement && reader.Depth == parentLevel)
+					reader.Read();
 			}
 			catch (Exception ex)
 			{
