@@ -314,9 +314,9 @@ namespace Utility
         /// <returns></returns>
         public static string DeQuote(this string s)
         {
-            // A single quote character counts as both start and end, so "\"" becomes empty. An
-            // empty s is returned as it is.
-            if (s.StartsWith('"'.ToString()) && s.EndsWith('"'.ToString()))
+            // Length > 1 stops a lone quote character from counting as both opening and closing
+            // quote. An empty s is returned as it is.
+            if (s.Length > 1 && s.StartsWith('"'.ToString()) && s.EndsWith('"'.ToString()))
                 return s.Substring(1, s.Length - 2);
             return s;
         }
@@ -337,13 +337,13 @@ namespace Utility
             {
                 if (chars.Length % 2 != 0) throw new ArgumentException("The pointList array must have an even number of characters when they are passed in pairs.");
                 for (int i = 0; i < chars.Length; i += 2)
-                    if (s.StartsWith(chars[i].ToString()) && s.EndsWith(chars[i + 1].ToString()))
+                    if (s.Length > 1 && s.StartsWith(chars[i].ToString()) && s.EndsWith(chars[i + 1].ToString()))
                         return s.Substring(1, s.Length - 2);
             }
             else
             {
                 foreach (var c in chars)
-                    if (s.StartsWith(c.ToString()) && s.EndsWith(c.ToString()))
+                    if (s.Length > 1 && s.StartsWith(c.ToString()) && s.EndsWith(c.ToString()))
                         return s.Substring(1, s.Length - 2);
             }
             return s;
