@@ -93,7 +93,7 @@ namespace Utility.Forms
             }
             else if ((posFlags & RelativeLayout.AlignRight) != 0)
             {
-                c.Left = referenceBounds.Right - referenceMargins.Right + componentMargins.Right - c.Width;
+                c.Left = referenceBounds.Right + referenceMargins.Right - componentMargins.Right - c.Width;
             }
             else if ((posFlags & RelativeLayout.FarLeft) != 0)
             {
@@ -101,8 +101,8 @@ namespace Utility.Forms
             }
             else if ((posFlags & RelativeLayout.FarRight) != 0)
             {
-                // Needs a parent; measured from the parent's full width, not its client width.
-                c.Left = c.Parent.Width - componentPadding.Right - componentMargins.Right - c.Width;
+                // Needs a parent; measured from the parent's client width.
+                c.Left = c.Parent.ClientSize.Width - componentPadding.Right - componentMargins.Right - c.Width;
             
             }
             else if ((posFlags & RelativeLayout.CenterHoriz) != 0)
@@ -128,7 +128,7 @@ namespace Utility.Forms
             }
             else if ((posFlags & RelativeLayout.AlignBottom) != 0)
             {
-                c.Top = referenceBounds.Bottom - referenceMargins.Bottom + componentMargins.Bottom - (c.Height);
+                c.Top = referenceBounds.Bottom + referenceMargins.Bottom - componentMargins.Bottom - (c.Height);
             }
             else if ((posFlags & RelativeLayout.FarTop) != 0)
             {
@@ -136,8 +136,8 @@ namespace Utility.Forms
             }
             else if ((posFlags & RelativeLayout.FarBottom) != 0)
             {
-                // Needs a parent; uses the parent's full height, including any border or caption.
-                c.Top = c.Parent.Height - componentPadding.Bottom - componentMargins.Bottom - c.Height;
+                // Needs a parent; uses the parent's client height, excluding any border or caption.
+                c.Top = c.Parent.ClientSize.Height - componentPadding.Bottom - componentMargins.Bottom - c.Height;
             }
             else if ((posFlags & RelativeLayout.CenterVert) != 0)
             {
