@@ -395,7 +395,7 @@ namespace Utility.Forms
             // The layout is recalculated on every paint, so property changes take effect after an
             // Invalidate without any stored state.
             LayoutInfo li = this.CalcLayout(e.Index, e.Graphics, this.Font);
-            if (!li.IsValid)
+            if (!li.IsValid || !(this.Items[idx] is IDescriptiveItem))
             {
                 base.OnDrawItem(e);
                 return;
@@ -410,8 +410,8 @@ namespace Utility.Forms
                 isHeaderItem = ci.IsHeader;
             }
             bool isSel = this.SelectedIndex == idx;
-            // ii is used without a null check. Once the layout is valid, an item that is only an
-            // ICategoryItem would fail here.
+            // ii is not null here, because items that are not IDescriptiveItem were passed to the
+            // base class above.
             bool isHot = ((_hotTrack == idx) && ii.Enabled);
             // The selection colour is painted only when SelectedItemBackColor is set. With the
             // default Empty value, selected items draw with the normal back colour.
@@ -554,9 +554,8 @@ namespace Utility.Forms
             // Header titles get twice the normal title width.
             int titleWidth = (isHeaderItem) ? _titleWidth * 2 : _titleWidth;
 
-            // descItem is dereferenced here whenever UseImagePlaceHolder is false, so an item that
-            // is only an ICategoryItem must not reach this line with that setting.
-            if (_useImgBox || (descItem.Image != null))
+            // An item that is only an ICategoryItem has no image.
+            if (_useImgBox || (descItem != null && descItem.Image != null))
             {
                 li.ImageBox = new Rectangle(new Point(indent, 0), _imgSize);
                 li.UseImage = true;
@@ -590,7 +589,7 @@ namespace Utility.Forms
             SizeF s = new SizeF(li.DescBox.Width, float.PositiveInfinity);
             if ((this._layout & LayoutFlags.ClipDescription) == 0)
             {
-                s = g.MeasureString(descItem.Description, baseFont, s, StringFormat.GenericDefault);
+                s = g.MeasureString((descItem != null) ? descItem.Description : string.Empty, baseFont, s, StringFormat.GenericDefault);
                 li.DescBox.Height = 1 + (int)Math.Ceiling(s.Height);
             }
             else
