@@ -354,11 +354,17 @@ namespace Utility.Forms
 					break;
 				case MessageBoxDefaultButton.Button2:
 					if(buttons.Length > 1)
+					{
 						msgButtons[1].TabIndex = 0;
+						this.ActiveControl = msgButtons[1];
+					}
 					break;
 				case MessageBoxDefaultButton.Button3:
 					if(buttons.Length > 2)
+					{
 						msgButtons[2].TabIndex = 0;
+						this.ActiveControl = msgButtons[2];
+					}
 					break;
 
 			}
