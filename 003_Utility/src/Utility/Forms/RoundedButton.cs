@@ -89,7 +89,16 @@ namespace Utility.Forms
                 {
                     (_mainImage as Bitmap).MakeTransparent(Color.Magenta);
                 }
-				e.Graphics.DrawImage(_mainImage, innerRect); 
+				Rectangle imgRect = innerRect;
+				if(_imgAlign == ContentAlignment.MiddleLeft || _imgAlign == ContentAlignment.MiddleRight)
+				{
+					imgRect.Width = Math.Min(_mainImage.Width, innerRect.Width);
+					imgRect.Height = Math.Min(_mainImage.Height, innerRect.Height);
+					imgRect.Y = innerRect.Y + (innerRect.Height - imgRect.Height) / 2;
+					if(_imgAlign == ContentAlignment.MiddleRight)
+						imgRect.X = innerRect.Right - imgRect.Width;
+				}
+				e.Graphics.DrawImage(_mainImage, imgRect); 
 			}
 				            
 
