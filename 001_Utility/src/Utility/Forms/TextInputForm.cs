@@ -62,6 +62,7 @@ namespace Utility.Forms
 			get{return _txt;}
 			set
 			{
+				this.Controls.Remove(_txt);
 				_txt = value;
 				this.Controls.Add(_txt);
 				DoLayout();

@@ -32,6 +32,7 @@ namespace Utility.Forms {
         public TextBoxBase TextEditor {
             get { return _txt; }
             set {
+                Controls.Remove(_txt);
                 _txt = value;
                 Controls.Add(_txt);
                 DoLayout();
