@@ -133,6 +133,13 @@ namespace Utility
                 // attempt to get a new byte into the buffer:
                 // overwrite the byte we just wrote with a new value (iterator similar to a circular linked list)
                 bytesRead = input.Read(dynamicBuffer, currentOffset, 1);
+                if (bytesRead == 0) {
+                    // The slot just written out was not refilled, so the ring is written from the next slot.
+                    atEndOfStream = true;
+                    output.Write(dynamicBuffer, currentOffset + 1, bufferSize - currentOffset - 1);
+                    output.Write(dynamicBuffer, 0, currentOffset);
+                    return false;
+                }
                 // Advances after the refill, so the new byte sits at the logical end of the ring.
                 if (++currentOffset == bufferSize) currentOffset = 0;
                 totalBytesRead += bytesRead;
@@ -201,6 +208,10 @@ namespace Utility
             atEndOfStream = false;
             while (!atEndOfStream & currentReadCount < maxReadCount) {
                 if (cur == '\r' & chNext == '\n') {
+                    if (includeCrLf) {
+                        tempMemory.WriteByte(cur);
+                        tempMemory.WriteByte(chNext);
+                    }
                     break;
                 }
 
@@ -214,10 +225,13 @@ namespace Utility
                 currentReadCount++;
             }
 
-            // At end of stream the last byte still in chNext has not been written yet, so it is
-            // written here.
-            if (atEndOfStream | currentReadCount > maxReadCount)
-                tempMemory.WriteByte(chNext);
+            // At end of stream the last byte, now in cur, has not been written yet; at the read
+            // limit both window bytes are still unwritten. They are written here.
+            if (atEndOfStream | currentReadCount >= maxReadCount) {
+                tempMemory.WriteByte(cur);
+                if (!atEndOfStream)
+                    tempMemory.WriteByte(chNext);
+            }
 
             return tempMemory.ToArray();
         }
