@@ -64,25 +64,37 @@ namespace WindowsTutorial.Tests
         [Fact]
         public void ExpressionsAndOperators()
         {
-            var p = Run(
-                "?a = 2 + 3 * 4",
-                "?b = (2 + 3) * 4",
-                "?c = 7 % 3",
-                "?d = 6 / 4",
-                "?e = 10 - 2 - 3",
-                "?s = \"a\" + 3",
-                "?n = \"2\" + 3",
-                "?t = 3 > 2 && 2 <= 2",
-                "?f = !(1 == 1) || 2 != 2",
-                "?eq = 2 == 2.0",
-                "?sc = ?t || nosuchfunction()",
-                "?i = 5",
-                "?j = ?i++",
-                "?i += 10",
-                "?neg = -?i + 1",
-                "?len = \"hello\".Length",
-                "?up = \"abc\".ToUpper()",
-                "?blk = [x]");
+            // Number literals read the same whatever the user's culture.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            ScriptParser p;
+            try
+            {
+                p = Run(
+                    "?a = 2 + 3 * 4",
+                    "?b = (2 + 3) * 4",
+                    "?c = 7 % 3",
+                    "?d = 6 / 4",
+                    "?e = 10 - 2 - 3",
+                    "?s = \"a\" + 3",
+                    "?n = \"2\" + 3",
+                    "?t = 3 > 2 && 2 <= 2",
+                    "?f = !(1 == 1) || 2 != 2",
+                    "?eq = 2 == 2.0",
+                    "?sc = ?t || nosuchfunction()",
+                    "?i = 5",
+                    "?j = ?i++",
+                    "?i += 10",
+                    "?neg = -?i + 1",
+                    "?len = \"hello\".Length",
+                    "?up = \"abc\".ToUpper()",
+                    "?blk = [x]",
+                        "?nullplus = ?null + \"x\"");
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
             Assert.Equal(14.0, Convert.ToDouble(Var(p, "a")));
             Assert.Equal(20.0, Convert.ToDouble(Var(p, "b")));
             Assert.Equal(1, Var(p, "c"));
@@ -100,6 +112,7 @@ namespace WindowsTutorial.Tests
             Assert.Equal(5, Var(p, "len"));
             Assert.Equal("ABC", Var(p, "up"));
             Assert.Equal("x", Var(p, "blk"));
+            Assert.Equal("x", Var(p, "nullplus"));
         }
     
         [Fact]
@@ -264,6 +277,18 @@ namespace WindowsTutorial.Tests
             Assert.Equal(1, Var(p, "flag"));
             Assert.Equal("timed out", Var(p, "r"));
             Assert.InRange(sw.ElapsedMilliseconds, 350, 3000);
+
+            // A wait goto attaches its label to the next line's wait, also to a named one.
+            p = Run(
+                "$waitinterval 20",
+                "waitgoto Done",
+                "delay 100",
+                "pause 400",
+                "?r = \"not jumped\"",
+                "exit",
+                "Done:",
+                "?r = \"jumped\"");
+            Assert.Equal("jumped", Var(p, "r"));
         }
 
         [Fact]
@@ -432,6 +457,13 @@ namespace WindowsTutorial.Tests
                 Assert.Equal(1, clicks);
                 Assert.Equal("EngTestForm", ((ManagedWinapi.Windows.SystemWindow)parser.GetVarSimple("w")).Text);
                 Assert.True(ended);
+
+                // A path whose later step fails goes back to the earlier step's next match and
+                // ends when there is none.
+                var find = System.Threading.Tasks.Task.Run(() =>
+                    Utility.Accessibility.AccessItem.FromHandle(form.Handle).Find("|>> 'Press' > 'NoSuch'"));
+                Assert.True(ScriptHost.PumpUntil(() => find.IsCompleted, 5000), "the search ends");
+                Assert.Null(find.Result);
             }
             finally
             {
