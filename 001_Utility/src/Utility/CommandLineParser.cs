@@ -405,15 +405,15 @@ namespace Utility
         {
             int len;
             string[] argStrs;
-            string param, key, prevKey;
+            string param, key, value;
             int split;
             // Quote characters used as both the opening and the closing delimiter when splitting
             // the command line, so a quoted span with spaces stays one cell.
-            char[] splitChars = new char[2] { '"', '"' };
-            char[] splitSeps = new char[1] { ' ' };
+            char[] quoteChars = new char[2] { '"', '"' };
+            char[] delimChars = new char[1] { ' ' };
             // Quote characters are kept in each cell so that a value like "a b" survives as one
             // piece; UnQuote strips them later, only when a value is stored.
-            argStrs = StringParser.SplitArgs(cmd, splitChars, splitSeps, StringParser.SplitArgsOptions.KeepQuoteChars);
+            argStrs = StringParser.SplitArgs(cmd, quoteChars, delimChars, StringParser.SplitArgsOptions.KeepQuoteChars);
             len = argStrs.Length;
             // Every parse starts from a new list, so a reparse after Command, FlagStart or
             // FlagSeparator changes drops all earlier results.
@@ -423,7 +423,7 @@ namespace Utility
                 param = argStrs[i];
                 // Both start empty for each cell, so a bare value is stored with an empty flag and
                 // a bare flag is stored with an empty value.
-                prevKey = key = String.Empty;
+                value = key = String.Empty;
                 if (param.Length == 0)
                     continue;
                 // Only the first character decides whether a cell is a flag; a value that happens
@@ -442,7 +442,7 @@ namespace Utility
                         if (i < argStrs.Length - 1)
                         {
                             // Read the value from the next cell.
-                            prevKey = UnQuote(argStrs[++i]);
+                            value = UnQuote(argStrs[++i]);
                         }
                     }
                     else
@@ -462,13 +462,13 @@ namespace Utility
                                 if (i < argStrs.Length - 2)
                                 {
                                     // Read the value from the next cell.
-                                    prevKey = UnQuote(argStrs[i += 2]);
+                                    value = UnQuote(argStrs[i += 2]);
                                 }
                             }
                             else
                             {
                                 // Type '/CMD =VALUE'
-                                prevKey = UnQuote(argStrs[++i].Substring(1));
+                                value = UnQuote(argStrs[++i].Substring(1));
                             }
                         }
                         else
@@ -481,7 +481,7 @@ namespace Utility
                             {
                                 // It is of form '/CMD=value'
                                 key = param.Substring(1, split - 1);
-                                prevKey = UnQuote(param.Substring(split + 1));
+                                value = UnQuote(param.Substring(split + 1));
                             }
                             else
                             {
@@ -494,11 +494,11 @@ namespace Utility
                 else
                 {
                     // Probably a value
-                    prevKey = UnQuote(param);
+                    value = UnQuote(param);
                 }
                 // Each cell, or group of cells consumed together, adds exactly one entry; repeated
                 // flags are kept as separate entries in order.
-                args.Add(key, prevKey);
+                args.Add(key, value);
             }
         }
 

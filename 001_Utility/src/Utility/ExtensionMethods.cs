@@ -335,8 +335,8 @@ namespace Utility
 		/// </summary>
 		public static string[] SplitPreserve(this string input, string[] delimList, out string[] foundDelims)
 		{
-			var l = new List<string>();
-			var m = new List<string>();
+			var delims = new List<string>();
+			var pieces = new List<string>();
 
 			// Just loop forward getting the first delimeter in the string
 			int start = 0;
@@ -349,17 +349,17 @@ namespace Utility
 				if (index == -1)
 					break;
 
-				l.Add(input.Substring(index, len));
-				m.Add(input.Substring(start, index - start));
+				delims.Add(input.Substring(index, len));
+				pieces.Add(input.Substring(start, index - start));
 
 				// Continue after the found delimiter (len chars)
 				start = index + len;
 			}
 			if (start < input.Length)
-				m.Add(input.Substring(start));
+				pieces.Add(input.Substring(start));
 
-			foundDelims = l.ToArray();
-			return m.ToArray();
+			foundDelims = delims.ToArray();
+			return pieces.ToArray();
 		}
 		public static string[] SplitPreserve(this string input, params string[] delimList)
 		{

@@ -14,23 +14,22 @@ namespace Utility
         /// </summary>
         public static string ByteToHex(byte b)
         {
-            char lowNibble = (char)(b / 16);
-            // Despite the names, lowNibble holds the upper four bits and highNibble the lower
-            // four; e.g. 0xAB gives 'A' (10 + 55) then 'B'.
-            char highNibble = (char)(b & 0xf);
+            char highNibble = (char)(b / 16);
+            // e.g. 0xAB gives 'A' (10 + 55) then 'B'.
+            char lowNibble = (char)(b & 0xf);
 
             // 48 maps 0-9 to '0'-'9' and 55 maps 10-15 to 'A'-'F', so output is always uppercase.
-            if (lowNibble < 10)
-                lowNibble += (char)48;
-            else
-                lowNibble += (char)55;
-
             if (highNibble < 10)
                 highNibble += (char)48;
             else
                 highNibble += (char)55;
 
-            return lowNibble.ToString() + highNibble.ToString();
+            if (lowNibble < 10)
+                lowNibble += (char)48;
+            else
+                lowNibble += (char)55;
+
+            return highNibble.ToString() + lowNibble.ToString();
         }
 
         /// <summary>

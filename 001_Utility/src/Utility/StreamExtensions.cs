@@ -82,19 +82,19 @@ namespace Utility
             // oldBytePointer marks its oldest byte, which is the next one to be written out.
             byte[] lastBytes = new byte[boundary.Length];
             int totalBytesRead = 0;
-            int maxReadThisRound;
+            int bytesReadThisRound;
 
             // Fills the window first. Several Reads may be needed because each one can return
             // fewer bytes than asked.
             while (totalBytesRead < lastBytes.Length)
             {
-                maxReadThisRound = input.Read(lastBytes, totalBytesRead, lastBytes.Length - totalBytesRead);
-                if (maxReadThisRound == 0)
+                bytesReadThisRound = input.Read(lastBytes, totalBytesRead, lastBytes.Length - totalBytesRead);
+                if (bytesReadThisRound == 0)
                 {
                     atEndOfStream = true;
                     break;
                 }
-                totalBytesRead += maxReadThisRound;
+                totalBytesRead += bytesReadThisRound;
             }
 
             int oldBytePointer = 0;

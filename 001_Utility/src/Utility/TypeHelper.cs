@@ -596,17 +596,17 @@ namespace Utility
 			{
 				if (searchReferencedAssemblies)
 				{
-					Assembly parse;
+					Assembly assembly;
 					// GetEntryAssembly can be null in hosted or designer contexts, and only
 					// assemblies directly referenced by the entry assembly are searched.
 					AssemblyName[] refAssemblies = Assembly.GetEntryAssembly().GetReferencedAssemblies();
 					foreach (AssemblyName an in refAssemblies)
 					{
 						if (loadForReflectionOnly)
-							parse = Assembly.ReflectionOnlyLoad(an.FullName);
+							assembly = Assembly.ReflectionOnlyLoad(an.FullName);
 						else
-							parse = Assembly.Load(an);
-						finalType = parse.GetType(key, false, true);
+							assembly = Assembly.Load(an);
+						finalType = assembly.GetType(key, false, true);
 						if (finalType != null) break;
 					}
 				}

@@ -31,7 +31,7 @@ namespace Utility.Accessibility {
 			public SearchScope scope;
 			public IEnumerable<KeyValuePair<string, string>> criteria;
 
-			public bool IsEmpty { get { return scope == 0 && criteria == null; } }
+			public bool IsEmpty { get { return scope == SearchScope.None && criteria == null; } }
 			public static SearchInfo Empty { get { return new SearchInfo { scope = SearchScope.None, criteria = null }; } }
 
 			public override string ToString() {
@@ -1146,7 +1146,7 @@ namespace Utility.Accessibility {
 
 		internal static bool IsMatch(AutomationElement item, IEnumerable<KeyValuePair<string, string>> criteria) {
 			if (_standardProperties == null) LoadProperties();
-			AccessItem ae = null;
+			AccessItem ai = null;
 			IEnumerable<AutomationProperty> props = null;
 			string pv;
 
@@ -1154,7 +1154,7 @@ namespace Utility.Accessibility {
 				// ignore the # index specifier, not a property!
 				if (kvp.Key == "#") continue;
 				
-				pv = GetProp(item, ref ae, kvp.Key, ref props);
+				pv = GetProp(item, ref ai, kvp.Key, ref props);
 				if (pv == null || !IsValMatch(pv, kvp.Value)) return false;
 			}
 
@@ -1210,23 +1210,22 @@ namespace Utility.Accessibility {
 			// starts-with, "!$" is ends-with and "!*" is contains, all on lower-cased text. "!="
 			// is exact, case-sensitive equality. Example: "!^note" matches "Notepad", but "!=OK"
 			// does not match "ok".
-			string altVal = propVal;
-			string myVal = altVal.ToLower();
-			string tset = test.ToLower();
+			string valueLower = propVal.ToLower();
+			string testLower = test.ToLower();
 
-			if (tset.Length > 1 && tset[0] == '!') {
-				tset = tset.Substring(2);
+			if (testLower.Length > 1 && testLower[0] == '!') {
+				testLower = testLower.Substring(2);
 				switch (test[1]) {
-					case '~': test = test.Substring(2); return Regex.IsMatch(myVal, test, RegexOptions.IgnoreCase);
-					case '^': return myVal.StartsWith(tset);
-					case '$': return myVal.EndsWith(tset);
-					case '*': return myVal.Contains(tset);
-					case '=': return altVal == test.Substring(2);
-					default: return myVal == test.ToLower();
+					case '~': test = test.Substring(2); return Regex.IsMatch(valueLower, test, RegexOptions.IgnoreCase);
+					case '^': return valueLower.StartsWith(testLower);
+					case '$': return valueLower.EndsWith(testLower);
+					case '*': return valueLower.Contains(testLower);
+					case '=': return propVal == test.Substring(2);
+					default: return valueLower == test.ToLower();
 				}
 			}
 
-			return myVal == tset;
+			return valueLower == testLower;
 		}
 
 		///<summary>Determines if the specified AccessItem matches the search criteria.</summary>

@@ -75,7 +75,7 @@ namespace Utility.Configuration
 			set { _loadPaths = value; }
 		}
 		
-		string rp; public string XMLRootName { get{return rp;} set{rp = value;} }
+		string _xmlRootName; public string XMLRootName { get{return _xmlRootName;} set{_xmlRootName = value;} }
 		
 		public XMLConfig()
 		{

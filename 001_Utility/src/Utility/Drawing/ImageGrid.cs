@@ -26,11 +26,11 @@ namespace Utility.Drawing
 			var nwImage = new Bitmap(this.Width, this.Height,
 				System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			var bounds = new Rectangle(0, 0, nwImage.Width, nwImage.Height);
-			var lock_Renamed = nwImage.LockBits(bounds,
+			var bitmapData = nwImage.LockBits(bounds,
 				System.Drawing.Imaging.ImageLockMode.WriteOnly, nwImage.PixelFormat);
 			try
 			{
-				IntPtr pData = lock_Renamed.Scan0;
+				IntPtr pData = bitmapData.Scan0;
 
 				// Data must hold Width * Height values; with 32 bits per pixel each locked row is
 				// exactly Width ints.
@@ -38,7 +38,7 @@ namespace Utility.Drawing
 			}
 			finally
 			{
-				nwImage.UnlockBits(lock_Renamed);
+				nwImage.UnlockBits(bitmapData);
 			}
 
 			return nwImage;
@@ -73,14 +73,14 @@ namespace Utility.Drawing
 
 				// Locking as Format32bppArgb converts every source format to one ARGB int per
 				// pixel.
-				var lock_Renamed = image.LockBits(bounds,
+				var bitmapData = image.LockBits(bounds,
 					System.Drawing.Imaging.ImageLockMode.ReadOnly,
 					System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 				try
 				{
-					IntPtr pData = lock_Renamed.Scan0;
+					IntPtr pData = bitmapData.Scan0;
 					// Stride can be negative for bottom-up bitmaps, so only its size is used.
-					int nArraySize = System.Math.Abs(lock_Renamed.Stride) * image.Height;
+					int nArraySize = System.Math.Abs(bitmapData.Stride) * image.Height;
 					// image data is an array of 32 bits
 					argb = new int[nArraySize / 4];
 
@@ -88,7 +88,7 @@ namespace Utility.Drawing
 				}
 				finally
 				{
-					image.UnlockBits(lock_Renamed);
+					image.UnlockBits(bitmapData);
 				}
 			}
 

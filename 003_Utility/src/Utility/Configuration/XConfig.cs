@@ -340,11 +340,11 @@ namespace Utility.Configuration {
         }
 
 		public string XMLRootName {
-			get => _xcfg;
-			set => _xcfg = value;
+			get => _xmlRootName;
+			set => _xmlRootName = value;
 		}
 
-		private string _xcfg;
+		private string _xmlRootName;
 		/// <summary>
         /// Allows a Type to be serialized in some way other than checking IXmlSerializable or
         /// building complex objects.
@@ -411,7 +411,7 @@ namespace Utility.Configuration {
         public XConfig(string fileName, string xmlRoot) {
             // A file name given here is used both for saving and as the only load path.
             if (fileName != null) SingleLoadPath = SavePath = fileName;
-            _xcfg = xmlRoot ?? DEF_ROOT;
+            _xmlRootName = xmlRoot ?? DEF_ROOT;
             _commentDesc = true;
             _useDName = true;
             _customSerializer = new Dictionary<Type, IXConfigSerializer>();
@@ -687,7 +687,7 @@ namespace Utility.Configuration {
                 if (pd.Attributes.HasItemOfType<XmlIgnoreAttribute>()) return;
             }
 
-            var propHashChanged = false;
+            var writeDefaultHash = false;
             object defaultValue = null;
 
             var currentValue = pd.GetValue(obj);
@@ -700,8 +700,8 @@ namespace Utility.Configuration {
                 // A default value is written only when defaults are being written or the member
                 // always serializes. It is then marked so that a later load can tell whether the
                 // user changed it.
-                propHashChanged = WriteDefaultMembers || pd.Attributes.HasItemOfType<XmlAlwaysSerializeAttribute>();
-                if (!propHashChanged) return;
+                writeDefaultHash = WriteDefaultMembers || pd.Attributes.HasItemOfType<XmlAlwaysSerializeAttribute>();
+                if (!writeDefaultHash) return;
             }
 
             // A member that declines serialization is still written when it is read-only or at its
@@ -715,7 +715,7 @@ namespace Utility.Configuration {
             var elemName = GetPropertyTagName(pd);
 
             tw.WriteStartElement(elemName);
-            if (propHashChanged) {
+            if (writeDefaultHash) {
                 string nextHash;
 
                 if (currentValue == null) {

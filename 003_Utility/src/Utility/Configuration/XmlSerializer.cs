@@ -289,16 +289,16 @@ namespace Utility.Configuration
             if (write == null) write = load;
         }
 
-        private static void DivStr(string subject, char find, out string before, out string after)
+        private static void DivStr(string subject, char find, out string afterSeparator, out string beforeSeparator)
         {
             int i = subject.IndexOf(find);
             // With no separator the whole string is returned as the first part and the second is
             // null, which SplitPropName then fills with a default.
-            if (i == -1) { before = subject; after = null; }
+            if (i == -1) { afterSeparator = subject; beforeSeparator = null; }
             else
             {
-                before = subject.Substring(i + 1);
-                after = subject.Substring(0, i);
+                afterSeparator = subject.Substring(i + 1);
+                beforeSeparator = subject.Substring(0, i);
             }
         }
 

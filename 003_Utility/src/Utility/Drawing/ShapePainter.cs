@@ -94,11 +94,11 @@ namespace Utility.Drawing
         /// </summary>
         public static Color MixColors(Color c1, Color c2, float mixRatio)
         {
-            int r = (int)(c1.A + (c2.A - c1.A)*mixRatio);
-            int g = (int)(c1.R + (c2.R - c1.R)*mixRatio);
-            int b = (int)(c1.G + (c2.G - c1.G)*mixRatio);
-            int a = (int)(c1.B + (c2.B - c1.B)*mixRatio);
-            return Color.FromArgb(r, g, b, a);
+            int alpha = (int)(c1.A + (c2.A - c1.A)*mixRatio);
+            int red = (int)(c1.R + (c2.R - c1.R)*mixRatio);
+            int green = (int)(c1.G + (c2.G - c1.G)*mixRatio);
+            int blue = (int)(c1.B + (c2.B - c1.B)*mixRatio);
+            return Color.FromArgb(alpha, red, green, blue);
         }
     }
 }

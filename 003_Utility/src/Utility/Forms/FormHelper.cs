@@ -11,7 +11,7 @@ namespace Utility.Forms {
     /// </summary>
     static class FormHelper {
         [System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, ExactSpelling = true)]
-        private static extern int ShowWindow(IntPtr hWnd, uint Msg);
+        private static extern int ShowWindow(IntPtr hWnd, uint nCmdShow);
         const uint SW_RESTORE = 0x09;
         /// <summary>
         /// When no open form of type T exists and createNewIfNotFound is true, a new instance is

@@ -84,22 +84,22 @@ namespace Utility.Forms
 		{
             try
             {
-                PropertyInfo tiCtrl = grid.GetType().GetProperty("Controls");
-                Control.ControlCollection tiCtrl_val = (Control.ControlCollection)tiCtrl.GetValue(grid, null);
-                foreach (var t in tiCtrl_val)
+                PropertyInfo property = grid.GetType().GetProperty("Controls");
+                Control.ControlCollection controls = (Control.ControlCollection)property.GetValue(grid, null);
+                foreach (var t in controls)
                 {
-                    Type type3 = t.GetType();
-                    if ("DocComment" == type3.Name)
+                    Type controlType = t.GetType();
+                    if ("DocComment" == controlType.Name)
                     {
 
                         // Marks the help area as user sized so the grid keeps the line count set
                         // next.
-                        FieldInfo fi2 = type3.BaseType.GetField("userSized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                        FieldInfo userSizedField = controlType.BaseType.GetField("userSized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                        
-                        fi2.SetValue(t, true);
+                        userSizedField.SetValue(t, true);
 
-                        tiCtrl = type3.GetProperty("Lines");
-                        tiCtrl.SetValue(t, lines, null);
+                        property = controlType.GetProperty("Lines");
+                        property.SetValue(t, lines, null);
                         grid.HelpVisible = true;
                         break;
                     }

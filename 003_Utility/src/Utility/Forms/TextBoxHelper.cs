@@ -105,13 +105,13 @@ namespace Utility.Forms
             int barFlag = horizontalBar ? Win32.SB_HORZ : Win32.SB_VERT;
             // Reads the old position before moving the bar so the difference to scroll can be
             // computed.
-            int linetoScrollTo = GetScrollPos(textbox, horizontalBar);
+            int oldPosition = GetScrollPos(textbox, horizontalBar);
 			// Setting the scroll bar alone does not move the text; the EM_LINESCROLL below scrolls
 			// the content by the same amount.
 			Win32.SetScrollPos(textbox.Handle, barFlag, scrollToLineNumber, true);
 
 			// E.g. from position 3 to line 10 scrolls the text down by 7.
-			int difference = scrollToLineNumber - linetoScrollTo;
+			int difference = scrollToLineNumber - oldPosition;
 			
 			if (horizontalBar)
 			    Win32.SendMessageLineScroll(textbox.Handle, Win32.EM_LINESCROLL, difference, 0);
