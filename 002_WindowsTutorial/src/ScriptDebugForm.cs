@@ -1236,8 +1236,8 @@ namespace WindowsTutorial
                         // style. A 3-character line gives 6 bytes, with styles at indexes 1, 3 and
                         // 5. Taking the minimum keeps j inside both the editor line and the
                         // parser's style array when their lengths differ.
-                        int extraToDo = Math.Min(cur.Length / 2, lineStyles.Length);
-                        for (int j = 0; j < extraToDo; j++)
+                        int charCount = Math.Min(cur.Length / 2, lineStyles.Length);
+                        for (int j = 0; j < charCount; j++)
                         {
                             // Only characters whose style actually differs are restyled, so an
                             // unchanged line costs a comparison and no editor calls.

@@ -277,16 +277,16 @@ namespace WindowsTutorial {
         #region " Async Functions "
 
         private void FcInvoke(Action method) {
-            FcCallAsync(method, null);
+            FcCall(method, null);
         }
         private T FcGet<T>(Func<T> func, T defaultReturnValue) {
-            return (T)FcCallAsync(func, defaultReturnValue);
+            return (T)FcCall(func, defaultReturnValue);
         }
         /// <summary>
         /// Returns the default when the canvas is missing, closing or already disposed, so callers
         /// never see ObjectDisposedException.
         /// </summary>
-        private object FcCallAsync(Delegate method, object defaultReturnValue) {
+        private object FcCall(Delegate method, object defaultReturnValue) {
             try {
                 Func<Delegate, object, object> doGet = FcGetInThread;
                 object[] args = { method, defaultReturnValue };

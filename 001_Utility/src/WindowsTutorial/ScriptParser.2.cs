@@ -806,16 +806,16 @@ namespace WindowsTutorial
 								//to support indent levels we deindent first (end of previous block)
 								if (lev < _prevLev)
 								{
-									ScriptLine itstack = null;
+									ScriptLine endLine = null;
 
 									//move backwards and add on whatever blocks have ended
 									for (int i = _prevLev; i >= lev; i--)
 										if (blockStack[i] != null)
 										{
 											var s = blockStack[i];
-											itstack = s.Clone();
-											itstack.RefLine = s;
-											s.EndLine = itstack;
+											endLine = s.Clone();
+											endLine.RefLine = s;
+											s.EndLine = endLine;
 
 											if (s.Type == LineType.Function)
 											{
@@ -824,27 +824,27 @@ namespace WindowsTutorial
 												// also clears the current function section, so the
 												// lines that follow fall back to the default
 												// section.
-												itstack.Level++;
+												endLine.Level++;
 
-												itstack.Type = LineType.Return;
-												itstack.Code = "*Return from: " + itstack.Code;
+												endLine.Type = LineType.Return;
+												endLine.Code = "*Return from: " + endLine.Code;
 												secLine = null;
 												code.Section = defaultScriptSection;
 											}
 											else
 											{
-												itstack.Type = LineType.BlockEnd;
-												itstack.Code = "*EndBlock: " + s.RefLine.Code;
+												endLine.Type = LineType.BlockEnd;
+												endLine.Code = "*EndBlock: " + s.RefLine.Code;
 
-												s.RefLine.EndLine = itstack;
+												s.RefLine.EndLine = endLine;
 											}
 
 											// Generated end lines get SourceLine -1.
 											// ShouldEnterBreakMode uses this to skip them, so
 											// breakpoints and single-step never stop on lines the
 											// user did not write.
-											itstack.SourceLine = -1;
-											AddCompiled(itstack);
+											endLine.SourceLine = -1;
+											AddCompiled(endLine);
 
 											blockStack[i] = null;
 										}
@@ -1122,9 +1122,9 @@ namespace WindowsTutorial
 		private void ContinueRun(bool nextLine)
 		{
 			//reentrant check so that ActiveLineWaitInfo handling with tmrContinue doesn't get into a bad state
-			bool iteration = _tmrContinue.Enabled | Processing;
-			Diagnostics.Assert( ! iteration );
-			if (iteration)
+			bool alreadyRunning = _tmrContinue.Enabled | Processing;
+			Diagnostics.Assert( ! alreadyRunning );
+			if (alreadyRunning)
 				return;
 
 			bool[] nextLineTag = new bool[] { nextLine };

@@ -327,7 +327,7 @@ namespace WindowsTutorial
                     case "set":                        
                         var isGlobal = cmd.ToLower() == "global"; //global?
                         var isLocal = cmd.ToLower() == "local"; //local of substack only                
-                        var varScope = isGlobal | isLocal;
+                        var onlySetIfUndefined = isGlobal | isLocal;
                         object setVal = Undefined.Default;
                         // With no '=', or only a single argument, the variables are declared as
                         // Undefined.
@@ -335,7 +335,7 @@ namespace WindowsTutorial
                         {
                             setVal = ParseExpr(args.Substring(args.IndexOf('=') + 1));
                         }
-                        SetVarList(argsA[0].Split(" ,".ToCharArray(), StringSplitOptions.RemoveEmptyEntries), setVal, isGlobal, isLocal, varScope);
+                        SetVarList(argsA[0].Split(" ,".ToCharArray(), StringSplitOptions.RemoveEmptyEntries), setVal, isGlobal, isLocal, onlySetIfUndefined);
                         break;
                     case "unset":                        
                         UnsetVars(argsA[0].Split(" ,".ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
@@ -416,8 +416,8 @@ namespace WindowsTutorial
                         if (movie.IsEmpty()) _movies.ShowAll(false);
                         else
                         {
-                            var mov = EnumHelper.Parse<FlashMode>(movie);
-                            _movies.GetMovie(mov).Hide();
+                            var mode = EnumHelper.Parse<FlashMode>(movie);
+                            _movies.GetMovie(mode).Hide();
                         }
                         break;
                     case "starttimer":
@@ -429,11 +429,11 @@ namespace WindowsTutorial
                         if (currentLine.Section.Type == LineType.Section) _state.RootCallingLine = currentLine;
                         // Arguments parsed by DoLineChanges take priority; the parse info is then
                         // cleared so the next call does not reuse it.
-                        object[] uiArgs = _parseInfo.FunctionArgs ?? FillInVarsArr(argsA.SubArray(1));
+                        object[] funcArgs = _parseInfo.FunctionArgs ?? FillInVarsArr(argsA.SubArray(1));
                         var yieldVar = _parseInfo.FunctionYieldVars;
                         _parseInfo.FunctionYieldVars = null;
                         _parseInfo.FunctionArgs = null;
-                        CallUserFunction(currentLine, replaceVars(argsA[0]), uiArgs,yieldVar);                        
+                        CallUserFunction(currentLine, replaceVars(argsA[0]), funcArgs,yieldVar);                        
                         break;
                     case "if":
                         cond = ParseScriptTest(args);
@@ -729,16 +729,16 @@ namespace WindowsTutorial
 
         }
 
-        private bool IsVar(string varName, out object uiArg)
+        private bool IsVar(string varName, out object value)
         {
             try
             {
-                uiArg = GetVarSimple(varName);
+                value = GetVarSimple(varName);
                 return true;
             }
             catch
             {
-                uiArg = null;
+                value = null;
                 return false;
             }
         }

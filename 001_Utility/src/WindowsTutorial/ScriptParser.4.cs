@@ -544,10 +544,10 @@ namespace WindowsTutorial
 
         private string[] ReplaceScriptVarsArr(string[] args)
         {
-            var args2 = new string[args.Length];
+            var replaced = new string[args.Length];
             for (int i = 0; i < args.Length; i++)
-                args2[i] = ReplaceScriptVars(args[i]);
-            return args2;
+                replaced[i] = ReplaceScriptVars(args[i]);
+            return replaced;
         }
 
         private string ReplaceScriptVars(string line)

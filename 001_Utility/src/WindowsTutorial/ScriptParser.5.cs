@@ -548,19 +548,19 @@ namespace WindowsTutorial
         private Rectangle GetControlListBoundsInWindow(IEnumerable ctlList, string ctlClass, SystemWindow parentWindow)
         {
             Rectangle rect = Rectangle.Empty;
-            Predicate<string> td;
+            Predicate<string> classMatches;
             // An empty class filter matches all items; otherwise the match ignores case.
             if (ctlClass.IsEmpty())
-                td = s => true;
+                classMatches = s => true;
             else
-                td = s => s.EqualsNC(ctlClass);
+                classMatches = s => s.EqualsNC(ctlClass);
             foreach (object obj in ctlList)
             {
                 Rectangle bounds;
                 if (obj is SystemWindow)
                 {
                     SystemWindow sw = obj as SystemWindow;
-                    if (!td(sw.ClassName))
+                    if (!classMatches(sw.ClassName))
                         continue;
                     if (!sw.Visible)
                         continue;
@@ -575,7 +575,7 @@ namespace WindowsTutorial
                     try
                     {
                         // An accessible item matches on either its class or its control type.
-                        if (!td(da.Class) && !td(da.ControlType))
+                        if (!classMatches(da.Class) && !classMatches(da.ControlType))
                             continue;
                         if (da.IsOffscreen)
                             continue;

@@ -59,12 +59,12 @@ namespace WindowsTutorial
 
 		void EvalWait(WaitInfo wi, out bool breakExecution)
 		{
-			var newWi = new ScriptLine() { Code = wi.RunOnComplete, RefLine = wi.Line, Section = wi.Line.Section, Type = LineType.Code, Level = 0 };
+			var completionLine = new ScriptLine() { Code = wi.RunOnComplete, RefLine = wi.Line, Section = wi.Line.Section, Type = LineType.Code, Level = 0 };
 			int line = _currentLine;
 			var rlToken = _scriptRunLoopToken;
 
-			var errWi = ParseLine(newWi);
-			breakExecution = errWi != null || line != _currentLine || rlToken != _scriptRunLoopToken;
+			var resultWait = ParseLine(completionLine);
+			breakExecution = resultWait != null || line != _currentLine || rlToken != _scriptRunLoopToken;
 		}
 
 		void ResetAllWaits()
@@ -375,8 +375,8 @@ namespace WindowsTutorial
 				}
 
 				var prefix = pastEnd ? "<ref>" : "";
-				var vals = new Regex("\\{([^{}]*)\\}");
-				var rex = vals.Match(format);
+				var placeholderRex = new Regex("\\{([^{}]*)\\}");
+				var rex = placeholderRex.Match(format);
 				while (rex.Success)
 				{
 					var expr = rex.Groups[1].Value.ToLower();

@@ -474,7 +474,7 @@ namespace WindowsTutorial
 		private ScriptLine GetLabel(string label) { return GetLabel(label, false); }
 		private ScriptLine GetLabel(string label, bool showNotFoundError, ScriptLine fromLine)
 		{
-			ScriptLine label2;
+			ScriptLine target;
 			// If we're currently inside a function we will check if there is a local label matching the label with the function name prefix.
             if (fromLine.Section.Type == LineType.Function)
             {
@@ -483,22 +483,22 @@ namespace WindowsTutorial
                 // Inside a function, the function-local label "funcname:label" is tried first
                 // without raising an error. The global label is tried only if that fails, so a
                 // local label hides a global one with the same name.
-                label2 = GetLabel(localLabel, false) ?? GetLabel(label, showNotFoundError);
+                target = GetLabel(localLabel, false) ?? GetLabel(label, showNotFoundError);
             }
-            else label2 = GetLabel(label, showNotFoundError);
+            else target = GetLabel(label, showNotFoundError);
 
 			// Verify that the destination label is inside the current or global namespace
-			if(label2 != null)
+			if(target != null)
 			{
 				// Labels inside a function are reachable only from that same function.
-				if (label2.Section.Type == LineType.Function && fromLine.Section != label2.Section)
+				if (target.Section.Type == LineType.Function && fromLine.Section != target.Section)
 					throw new TutorialException("Cannot jump to a label defined in a different Function.", TutorialError.Syntax);
 				// Same-section jumps may only move outward or stay level. A deeper label would sit
 				// inside a block that was never entered.
-				if (fromLine.Section == label2.Section && fromLine.Level < label2.Level)
+				if (fromLine.Section == target.Section && fromLine.Level < target.Level)
 					throw new TutorialException("Cannot jump to a label defined in a deeper nesting level.", TutorialError.Syntax);
             }
-			return label2;
+			return target;
 		}
 
 		
@@ -519,9 +519,9 @@ namespace WindowsTutorial
                 // goes to the previous section, through the cast to LineStep.
                 if(TypeHelper.IsNumeric(step)) return GetLabelRelative(line, (LineStep)int.Parse(step), LineType.Section);
                 else{
-					ScriptLine label2 = GetLabelRelative(line, EnumHelper.Parse<LineStep>(step), LineType.Section);
-					if(label2 == null && showNotFoundError) throw new TutorialException("Relative Label not found: " + step, TutorialError.Syntax);
-					return label2;
+					ScriptLine target = GetLabelRelative(line, EnumHelper.Parse<LineStep>(step), LineType.Section);
+					if(target == null && showNotFoundError) throw new TutorialException("Relative Label not found: " + step, TutorialError.Syntax);
+					return target;
 				}
             }
             else if(_state.Labels.ContainsKey(label)) return _state.Labels[label];
@@ -749,11 +749,11 @@ namespace WindowsTutorial
                 string valueStr = s.Code.Mid(6).Trim();
                 if (valueStr.NotEmpty()) //Set function yield values if a return expression exists
                 {
-                    object funcResult1 = ParseExpr(valueStr);
+                    object returnValue = ParseExpr(valueStr);
                     // A multi-value result (an object array) is spread across the yield variables.
                     // A single value is wrapped so both cases share one path.
-                    if (funcResult1 is object[]) funcResult = (object[])funcResult1;
-                    else funcResult = new object[] { funcResult1 };
+                    if (returnValue is object[]) funcResult = (object[])returnValue;
+                    else funcResult = new object[] { returnValue };
                 }
             }
 

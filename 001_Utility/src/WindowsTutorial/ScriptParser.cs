@@ -361,29 +361,29 @@ namespace WindowsTutorial
                 fade = false;
 
             bool isOrdered = false;
-            String flashFile, htmlFile;
+            String swfFile, flvFile;
             // An .flv first argument reverses the usual order: flash file second, flv first. The
             // "*" form builds both names from one base, for example "intro *" gives intro.swf and
             // intro.flv.
             if (Path.GetExtension(s1) == ".flv")
             {
-                htmlFile = s1;
-                flashFile = s2;
+                flvFile = s1;
+                swfFile = s2;
             }
             else if (s2 == "*")
             {
-                flashFile = s1 + ".swf";
-                htmlFile = s1 + ".flv";
+                swfFile = s1 + ".swf";
+                flvFile = s1 + ".flv";
                 isOrdered = true;
             }
             else
             {
-                flashFile = s1;
-                htmlFile = s2;
+                swfFile = s1;
+                flvFile = s2;
             }
 
-            flashFile = FullMoviePath(flashFile);
-            htmlFile = FullMoviePath(htmlFile);
+            swfFile = FullMoviePath(swfFile);
+            flvFile = FullMoviePath(flvFile);
 
             bool noMovie = false;
             string missingFileMsg = string.Empty;
@@ -394,11 +394,11 @@ namespace WindowsTutorial
             }
             else if (Config.App.DebugMode | (isOrdered))
             {
-                if (StringExtensions.NotEmpty(flashFile) && !File.Exists(flashFile))
-                { missingFileMsg += "Ignoring missing SWF: {0}\r\n".Fmt(flashFile); flashFile = string.Empty; }
-                if (StringExtensions.NotEmpty(htmlFile) && !File.Exists(htmlFile))
-                { missingFileMsg += "Ignoring missing FLV: {0}\r\n".Fmt(htmlFile); htmlFile = string.Empty; }
-                if (StringExtensions.IsEmpty(htmlFile) & StringExtensions.IsEmpty(flashFile))
+                if (StringExtensions.NotEmpty(swfFile) && !File.Exists(swfFile))
+                { missingFileMsg += "Ignoring missing SWF: {0}\r\n".Fmt(swfFile); swfFile = string.Empty; }
+                if (StringExtensions.NotEmpty(flvFile) && !File.Exists(flvFile))
+                { missingFileMsg += "Ignoring missing FLV: {0}\r\n".Fmt(flvFile); flvFile = string.Empty; }
+                if (StringExtensions.IsEmpty(flvFile) & StringExtensions.IsEmpty(swfFile))
                 {
                     noMovie = true;
                     missingFileMsg += "Skipping 'Play' because both swf and flv are empty.\r\n";
@@ -430,8 +430,8 @@ namespace WindowsTutorial
                 wi.SetTimeout((double)MovieTimeout * 1000);
 
             Application.DoEvents();
-            WriteLog("Initiating movie play: {0}, {1} from line {2}", htmlFile, flashFile, FmtLine(movieLine, true));
-            _movies.Play(flashFile, htmlFile, helpMode, wi, fade && (!helpMode));
+            WriteLog("Initiating movie play: {0}, {1} from line {2}", flvFile, swfFile, FmtLine(movieLine, true));
+            _movies.Play(swfFile, flvFile, helpMode, wi, fade && (!helpMode));
             return wi;
         }
 

@@ -181,8 +181,8 @@ namespace WindowsTutorial
 				var count = _blockMouseMoves.Count;
 				for (int i = 0; i < count; i++)
 				{
-					var inp = _blockMouseMoves[i];
-					if (inp.RectOrDefault.Contains(mea.Location))
+					var blockArea = _blockMouseMoves[i];
+					if (blockArea.RectOrDefault.Contains(mea.Location))
 					{
 						blocked = true;
 						break;
@@ -355,16 +355,16 @@ namespace WindowsTutorial
 		/// Posts an event Asynchronously.
 		/// </summary>
 		/// <typeparam name="TEventArgs">The type of the event args.</typeparam>
-		/// <param name="eventName">Name of the event.</param>
+		/// <param name="handler">The event handler to call.</param>
 		/// <param name="args">The args.</param>
-		void PostEvent<TEventArgs>(EventHandler<TEventArgs> eventName, TEventArgs args) where TEventArgs : EventArgs
+		void PostEvent<TEventArgs>(EventHandler<TEventArgs> handler, TEventArgs args) where TEventArgs : EventArgs
 		{
-			this.PostEvent(eventName, args, false);
+			this.PostEvent(handler, args, false);
 		}
 
-		void PostEvent<TEventArgs>(EventHandler<TEventArgs> eventName, TEventArgs args, bool waitForReturn) where TEventArgs : EventArgs
+		void PostEvent<TEventArgs>(EventHandler<TEventArgs> handler, TEventArgs args, bool waitForReturn) where TEventArgs : EventArgs
 		{
-			if (eventName == null)
+			if (handler == null)
 				return;
 
 			// On the owner thread the handler is called directly. From any other thread it is
@@ -373,7 +373,7 @@ namespace WindowsTutorial
 			{
 				SendOrPostCallback callback = delegate(object obj)
 				{
-					eventName(this, obj as TEventArgs);
+					handler(this, obj as TEventArgs);
 				};
 
 				// Waiting is needed when the caller reads results from the args afterwards, as
@@ -384,7 +384,7 @@ namespace WindowsTutorial
 					this._threadSyncContext.Post(callback, args);
 			}
 			else
-				eventName(this, args);
+				handler(this, args);
 		}
 
 		/// <summary>
@@ -705,12 +705,12 @@ namespace WindowsTutorial
 			var color = args.Try(1, "Lime");
 			var title = args.Try(2, "Window Overlay");
 			var rc = ParseRect(rcSpec);
-			var win = new AsyncWait(this, token){ Name = Utility.StringExtensions.Fmt("Overlay [{0}]", rcSpec)};
+			var wait = new AsyncWait(this, token){ Name = Utility.StringExtensions.Fmt("Overlay [{0}]", rcSpec)};
 			// An empty area completes the wait with failure at once and shows no window.
 			if (rc.Size.IsEmpty)
 			{
 				OnStatus(token, StatusLevel.Debug, "Warning: Empty Overlay Rect: " + rc);
-				win.MarkComplete(false);
+				wait.MarkComplete(false);
 				return;
 			}
 
@@ -728,12 +728,12 @@ namespace WindowsTutorial
 				Location = rc.Location,
 				Size = rc.Size
 			};
-			win.Tag = frm;
-			win.AddDispose(frm);
-			this.AddWait(win);
+			wait.Tag = frm;
+			wait.AddDispose(frm);
+			this.AddWait(wait);
 			// The form itself is the store key. This lets the Click handler find its wait from the
 			// sender.
-			this.Store(frm, win);
+			this.Store(frm, wait);
 			frm.Click += (s, e) => 
 			{ 
 				// Retrieve removes the entry before completing, so completion's disposal does not
@@ -845,7 +845,7 @@ namespace WindowsTutorial
 					throw new TutorialException(Utility.StringExtensions.Fmt("The Target passed to the \"WaitMouse\" method is invalid. Description: \"{0}\" Error: \"{1}\"", args[2], rcItem.Error.Message), TryGetErrorType(rcItem.Error));
 			}
 
-			var wi = new MouseWaitArgs(this, token)
+			var wi = new MouseWaitInfo(this, token)
                   {
                       Button = Utility.EnumHelper.Parse<MouseButtons>(args[0].ToString()), 
                       Action = Utility.EnumHelper.Parse<MouseActions>(args[1].ToString()),
@@ -1126,8 +1126,8 @@ namespace WindowsTutorial
         {
             var id = args.Try(0);
             // With no id or an unknown id, the first active magnifier is used.
-            var area = FindMagnifier(id);
-            var wi = new WaitInfo<Magnifier>(this, token) { Interval = 50, Name = "WaitMagnify", State = area };
+            var magnifier = FindMagnifier(id);
+            var wi = new WaitInfo<Magnifier>(this, token) { Interval = 50, Name = "WaitMagnify", State = magnifier };
             wi.Test = wmi => wmi.State.IsClosed;
             wi.Start(args.Try(1));
         }
@@ -2491,14 +2491,14 @@ namespace WindowsTutorial
 		/// <summary>
 		/// Waits for a mouse button action over an area.
 		/// </summary>
-		private class MouseWaitArgs : AsyncWait
+		private class MouseWaitInfo : AsyncWait
 		{
 			public MouseButtons Button { get; set; }
 			public MouseActions Action { get; set; }
 			public RectItem SubjectRect { get; set; }
 			public int MoveCount = 0;
 
-			public MouseWaitArgs(TutorialMethods owner, object token)
+			public MouseWaitInfo(TutorialMethods owner, object token)
 				: base(owner, token)
 			{
 			}

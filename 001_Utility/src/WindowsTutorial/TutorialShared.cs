@@ -17,13 +17,13 @@ namespace WindowsTutorial
 			// [3, 2, 10]
 
 			string path = String.Empty;
-			string clickPath = String.Empty;
+			string numberPrefix = String.Empty;
 
 			foreach (string n in pieces)
 			{
-				// clickPath still holds the previous levels with a trailing dot at this point.
-				path = Path.Combine(path, clickPath + n);
-				clickPath += n + ".";
+				// numberPrefix still holds the previous levels with a trailing dot at this point.
+				path = Path.Combine(path, numberPrefix + n);
+				numberPrefix += n + ".";
 			}
 
 			return path;

@@ -140,19 +140,19 @@ namespace WindowsTutorial
 			HashSet<Keys> keys = new HashSet<Keys>();
 			List<Utility.Tuple<Keys, Keys>> ranges = new List<Utility.Tuple<Keys, Keys>>();
 			string[] keyGroups = args[1].Split(',');
-			foreach (string keys2 in keyGroups)
+			foreach (string keyGroup in keyGroups)
 			{
 				// A group containing '+' is a combination, and every key it uses is accepted
 				// singly. A group is tested for '+' before '-', so a group with both is treated as
 				// a combination.
-				if (keys2.IndexOf('+') != -1)
+				if (keyGroup.IndexOf('+') != -1)
 				{
-					keys.UnionWith(KeyCombination.Parse(keys2).GetAllKeysUsed(true, true));
+					keys.UnionWith(KeyCombination.Parse(keyGroup).GetAllKeysUsed(true, true));
 				}
-				else if (keys2.IndexOf('-') != -1)
+				else if (keyGroup.IndexOf('-') != -1)
 				{
 					string from, to;
-					keys2.Divide("-", out from, out to);
+					keyGroup.Divide("-", out from, out to);
 					var tuple = Utility.Tuple.New(
 						KeyCombination.GetKeyFromName(from),
 						KeyCombination.GetKeyFromName(to)
@@ -160,7 +160,7 @@ namespace WindowsTutorial
 					ranges.Add(tuple);
 				}
 				else
-					keys.UnionWith(KeyCombination.GetAllForms(KeyCombination.GetKeyFromName(keys2)));
+					keys.UnionWith(KeyCombination.GetAllForms(KeyCombination.GetKeyFromName(keyGroup)));
 			}
 
 			// Empty sets are stored as null, which IsMatch and ToString treat as absent.
