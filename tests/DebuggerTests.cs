@@ -365,7 +365,7 @@ namespace WindowsTutorial.Tests
 
                 menu.PlayScript(ScriptHost.WriteScript("set ?x = 1", "pause 5000", "debug end"), -1);
                 Assert.True(ScriptHost.PumpUntil(() => menu.Parser.Waiting, 3000));
-                var key = Message.Create(menu.Handle, 0x100, (IntPtr)(int)Keys.F12, IntPtr.Zero);
+                var key = Message.Create(menu.Handle, ManagedWinapi.KeyState.WM_KEYDOWN, (IntPtr)(int)Keys.F12, IntPtr.Zero);
                 Application.FilterMessage(ref key);
                 var dbg = OpenForm<ScriptDebugForm>();
                 Assert.NotNull(dbg);

@@ -8,7 +8,7 @@ using Xunit;
 namespace WindowsTutorial.Tests
 {
     /// <summary>
-    /// The script language (job 4): statements, built-in functions and the tutorial commands,
+    /// The script language: statements, built-in functions and the tutorial commands,
     /// run through ScriptParser.PlayFile as the program runs a lesson.
     /// </summary>
     [Collection("Program")]

@@ -8,8 +8,8 @@ using Xunit;
 namespace WindowsTutorial.Tests
 {
     /// <summary>
-    /// Playing lessons from the main menu with the slide menu's media buttons (job 3) and movies
-    /// in lessons (job 5), through MainMenuForm as the program joins them.
+    /// Playing lessons from the main menu with the slide menu's media buttons and movies
+    /// in lessons, through MainMenuForm as the program joins them.
     /// </summary>
     [Collection("Program")]
     public class LessonPlayTests

@@ -36,42 +36,42 @@ namespace Utility
 
         public static DelayedCall Create<TReturn, T1, T2, T3>(Func<T1, T2, T3, TReturn> action, T1 arg1, T2 arg2, T3 arg3)
         {
-            return new DelayedCall((Delegate)action, new object[] { arg1, arg2, arg3 });
+            return new DelayedCall(action, new object[] { arg1, arg2, arg3 });
         }
 
         public static DelayedCall Create<TReturn, T1, T2>(Func<T1, T2, TReturn> action, T1 arg1, T2 arg2)
         {
-            return new DelayedCall((Delegate)action, new object[] { arg1, arg2 });
+            return new DelayedCall(action, new object[] { arg1, arg2 });
         }
 
         public static DelayedCall Create<TReturn, T>(Func<T, TReturn> action, T arg)
         {
-            return new DelayedCall((Delegate)action, new object[] { arg });
+            return new DelayedCall(action, new object[] { arg });
         }
 
         public static DelayedCall Create<TReturn>(Func<TReturn> action)
         {
-            return new DelayedCall((Delegate)action, new object[] { });
+            return new DelayedCall(action, new object[] { });
         }
 
         public static DelayedCall Create<T1, T2, T3>(Action<T1, T2, T3> action, T1 arg1, T2 arg2, T3 arg3)
         {
-            return new DelayedCall((Delegate)action, new object[] { arg1, arg2, arg3 });
+            return new DelayedCall(action, new object[] { arg1, arg2, arg3 });
         }
 
         public static DelayedCall Create<T1, T2>(Action<T1, T2> action, T1 arg1, T2 arg2)
         {
-            return new DelayedCall((Delegate)action, new object[] { arg1, arg2 });
+            return new DelayedCall(action, new object[] { arg1, arg2 });
         }
 
         public static DelayedCall Create<T>(Action<T> action, T arg)
         {
-            return new DelayedCall((Delegate)action, new object[] { arg });
+            return new DelayedCall(action, new object[] { arg });
         }
 
         public static DelayedCall Create(Action action)
         {
-            return new DelayedCall((Delegate)action, new object[] { });
+            return new DelayedCall(action, new object[] { });
         }
 
         #endregion Generic Creators
@@ -81,12 +81,12 @@ namespace Utility
         public static DelayedCall Create<T>(EventHandler<T> evt, object sender, T e)
             where T : EventArgs
         {
-            return new DelayedCall((Delegate)evt, new object[] { sender, e });
+            return new DelayedCall(evt, new object[] { sender, e });
         }
 
         public static DelayedCall Create(EventHandler evt, object sender, EventArgs e)
         {
-            return new DelayedCall((Delegate)evt, new object[] { sender, e });
+            return new DelayedCall(evt, new object[] { sender, e });
         }
 
         #endregion Event Delegate Creators

@@ -179,8 +179,7 @@ namespace Utility
         /// <param name="sHex">The hexidecimal (base16) string to convert.</param>
         public static int HexToInt(string sHex)
         {
-            int intVal = Convert.ToInt32(sHex, 16);
-            return intVal;
+            return Convert.ToInt32(sHex, 16);
         }
 
         /// <summary>

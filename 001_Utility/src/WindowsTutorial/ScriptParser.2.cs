@@ -1127,8 +1127,7 @@ namespace WindowsTutorial
 			if (alreadyRunning)
 				return;
 
-			bool[] nextLineTag = new bool[] { nextLine };
-			_tmrContinue.Tag = nextLineTag;
+			_tmrContinue.Tag = new bool[] { nextLine };
 			_tmrContinue.Start();
 		}
 		#endregion

@@ -62,8 +62,7 @@ namespace WindowsTutorial
                     // gives an object array.
                     if (e.Value == ";") // multi-line expression block
                         return EvalExpBlock(e.Children);
-                    var argv = e.Children.Select(EvalExp).ToArray();
-                    return argv;
+                    return e.Children.Select(EvalExp).ToArray();
                 case TokenType.Empty:
                     return Empty.Default;
                 default:
@@ -597,8 +596,7 @@ namespace WindowsTutorial
             }
             // In "any" mode, one finished wait is enough. Otherwise every wait must be finished.
             // An empty token list is incomplete in "any" mode and complete in "all" mode.
-            bool complete = any ? count != 0 : count == tokens.Length;
-            return complete;
+            return any ? count != 0 : count == tokens.Length;
         }
 
         /// <summary>

@@ -415,8 +415,7 @@ namespace WindowsTutorial
 				// real newlines and tabs.
 				text = text.Replace("\\n", "\n").Replace("\\t", "\t");
 
-				var result = TutorialMessageBox.Show(text, sTitle, buttons, icon);				
-				return result;
+				return TutorialMessageBox.Show(text, sTitle, buttons, icon);
             }
             catch (Exception ex)
 			{ 

@@ -26,8 +26,7 @@ namespace WindowsTutorial
 		
 		public ScriptVar GetIndexedProperty(object index)
 		{
-			object source = Value;
-			ScriptVar v = new ScriptVar(source);
+			ScriptVar v = new ScriptVar(Value);
 			v.RetrieveIndexedProperty(index);
 			return v;
 		}
@@ -38,8 +37,7 @@ namespace WindowsTutorial
 		/// </summary>
 		public ScriptVar GetProperty(string name)
 		{
-			object source = Value;
-			ScriptVar v = new ScriptVar(source);
+			ScriptVar v = new ScriptVar(Value);
 			v.RetrieveProperty(name);
 			return v;
 		}

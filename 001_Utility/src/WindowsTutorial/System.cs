@@ -19,13 +19,13 @@ namespace WindowsTutorial
 				return sb.ToString();
 			}
 			else
-				return "{2} {0} \"{1}\"".Fmt((object)this.Type, (object)this.Value, base.ToString());
+				return "{2} {0} \"{1}\"".Fmt(this.Type, this.Value, base.ToString());
 		}
 
 		private void BuildDisplayString(int level, System.Text.StringBuilder sb)
 		{
-			sb.Append((char)'\t', level);
-			sb.AppendFormat("[{0}] \"{1}\"\r\n", (object)Type, (object)Value);
+			sb.Append('\t', level);
+			sb.AppendFormat("[{0}] \"{1}\"\r\n", Type, Value);
 			if (this.Children != null)
 			{
 				foreach (Token t in Children)
@@ -46,7 +46,7 @@ namespace WindowsTutorial
 
 		public static OperatorToken FromToken(Token t)
 		{
-			OperatorToken ot = new OperatorToken()
+			return new OperatorToken()
 			{
 				Value = t.Value,
 				Children = t.Children,
@@ -54,7 +54,6 @@ namespace WindowsTutorial
 				Start = t.Start,
 				Type = TokenType.Operator,
 			};
-			return ot;
 		}
 	}
 
@@ -137,8 +136,7 @@ namespace WindowsTutorial
 							{
 								// A parenthesised group returns its inner tree directly; no Nested
 								// token stays in the result.
-								var tree = Parse(m.Groups["args"].Value, m.Groups["args"].Index + relStart);
-								return tree;
+								return Parse(m.Groups["args"].Value, m.Groups["args"].Index + relStart);
 							}
 						case TokenType.Comment:
 						case TokenType.Whitespace:

@@ -529,8 +529,7 @@ namespace WindowsTutorial
 			foreach (object o in keys)
 			{
 				// The keys are disposed, not the values. Overlay stores its form as the key.
-				var disp = o as IDisposable;
-				SafeDispose(disp);
+				SafeDispose(o as IDisposable);
 			}
 		}
 
@@ -1281,8 +1280,7 @@ namespace WindowsTutorial
 				}
 			}
 
-			ProcessStartInfo psi = new ProcessStartInfo(exe, argsStr);
-			Process p = Process.Start(psi);
+			Process.Start(new ProcessStartInfo(exe, argsStr));
 		}
 
 		[TutorialMethod(Immediate = true)]
@@ -1419,12 +1417,10 @@ namespace WindowsTutorial
 			if (uie == null)
 				throw new ArgumentException("The specified window handle did not correspond to a ui element.");
 
-			var children = uie.Children
+			return uie.Children
 					.Where(a => a.ControlType == "list item")
 					.Select(a => a.Name)
 					.ToArray();
-
-			return children;
 		}
 
 		static public TreeList<String> GetTreeViewItems(IntPtr treeViewWindowHandle)
@@ -1467,8 +1463,7 @@ namespace WindowsTutorial
 		{
 			// This splits on spaces and treats "" and [] pairs as groups, so a quoted or bracketed
 			// argument containing spaces stays one argument.
-			string[] argSplit = StringParser.SplitArgs(arg, "\"\"[]\v\v", " ");
-			return argSplit;
+			return StringParser.SplitArgs(arg, "\"\"[]\v\v", " ");
 		}
 		#endregion
 
@@ -1888,8 +1883,7 @@ namespace WindowsTutorial
                 }
             }
 
-            var hits = matched.ToArray();
-            return hits;
+            return matched.ToArray();
         }
 
 		public SystemWindow FindWin(string info)

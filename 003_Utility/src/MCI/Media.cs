@@ -459,7 +459,7 @@ namespace MCI
 		public static void PlayWavResource(string wav)
 		{
 			// set up our assembly for dynamic resource loading, based on the wav name we pass in
-			string name = Assembly.GetExecutingAssembly().GetName().Name.ToString();
+			string name = Assembly.GetExecutingAssembly().GetName().Name;
 			Stream str = Assembly.GetExecutingAssembly().GetManifestResourceStream(name + "." + wav);
 			if (str == null) return;
 			// read the stream 

@@ -278,8 +278,7 @@ namespace WindowsTutorial
                 percent = 1.0 - percent;
             if (Fade)
             {
-                double smooth = this.OpacityExit + (this.OpacityEnter - this.OpacityExit) * percent;
-                this.Opacity = smooth;
+                this.Opacity = this.OpacityExit + (this.OpacityEnter - this.OpacityExit) * percent;
             }
 
             if (Slide)
@@ -467,9 +466,8 @@ namespace WindowsTutorial
             _imgOriginal.Add(LessonAction.Stop, Resources.stopbutton);
             _imgOriginal.Add(LessonAction.Resume, Resources.playbutton);
 
-            foreach (var p in _imgOriginal)
+            foreach (var kvp in _imgOriginal)
             {
-                var kvp = p;
                 // Disabled look: grayscale at 20% alpha. The gray intermediate is released; only
                 // the recolored result is stored.
                 Image gray = ImageHelper.GetGrayscaleImage(kvp.Value);
@@ -478,25 +476,22 @@ namespace WindowsTutorial
                 _imgDisabled.Add(kvp.Key, disabled);
             }
 
-            foreach (var p in _imgOriginal)
+            foreach (var kvp in _imgOriginal)
             {
-                var kvp = p;
                 // Normal look: 75% brightness, 80% alpha. Hover is brighter at 120% and fully
                 // opaque.
                 Image normal = ImageHelper.ReColorImage(kvp.Value, 0.75f, 0.75f, 0.75f, 0.8f);
                 _imgNormal.Add(kvp.Key, normal);
             }
 
-            foreach (var p in _imgOriginal)
+            foreach (var kvp in _imgOriginal)
             {
-                var kvp = p;
                 Image hover = ImageHelper.ReColorImage(kvp.Value, 1.2f, 1.2f, 1.2f, 1f);
                 _imgHover.Add(kvp.Key, hover);
             }
 
-            foreach (var p in _imgNormal)
+            foreach (var kvp in _imgNormal)
             {
-                var kvp = p;
                 Image img = ImageHelper.ReColorImage(kvp.Value, 0.75f, 0.75f, 0.75f, 0.75f);
                 Bitmap bmp = new Bitmap(img.Height, img.Width);
                 Graphics g = Graphics.FromImage(bmp);

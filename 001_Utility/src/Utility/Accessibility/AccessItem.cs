@@ -387,8 +387,7 @@ namespace Utility.Accessibility {
 		public object GetValue(AccessProperty p) {
 			// false makes UI Automation return the property's default value instead of the
 			// NotSupported marker when the item lacks the property.
-			object ret = _ae.GetCurrentPropertyValue(p.Property, false);
-			return ret;
+			return _ae.GetCurrentPropertyValue(p.Property, false);
 		}
 		/// <summary>Gets the specified property value, or the default value if the item is not supported. Not all item support every single property value and each supports custom values. Use <see cref="IsPropertySupported"/> to determine if the value is suppoted.</summary>
 		public object GetValue(AccessProperty p, object defaultValue) {
@@ -686,8 +685,7 @@ namespace Utility.Accessibility {
 		/// <exception cref="System.ArgumentException">If the path if formatted improperly or uses an unsupported scope operator. </exception>
 		/// <exception cref="System.ArgumentNullException">If the searchRoot was unspecified (null).</exception>
 		public static AccessItem Find(string path, AccessItem searchRoot, AccessItem startFrom) {
-			IList<SearchInfo> info = ParseSearchPath(path);
-			return Find(info, searchRoot, startFrom);
+			return Find(ParseSearchPath(path), searchRoot, startFrom);
 		}
 
 		internal static AccessItem[] CastList(IEnumerable<AutomationElement> aeList) {
@@ -930,8 +928,7 @@ namespace Utility.Accessibility {
 				break;
 			}
 
-			IList<AccessItem> ret = (from AutomationElement m in matched select new AccessItem(m)).ToArray();
-			return ret;
+			return (from AutomationElement m in matched select new AccessItem(m)).ToArray();
 		}
 
 		internal static bool ElementWasDestroyed(AutomationElement ae) {

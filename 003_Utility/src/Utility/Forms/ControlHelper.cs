@@ -239,8 +239,7 @@ namespace Utility.Forms
 
             // WordBreak wraps text to maxSize.Width; the returned height can exceed
             // maxSize.Height.
-            Size sz = TextRenderer.MeasureText(g, text, font, maxSize, flags);
-            return sz;
+            return TextRenderer.MeasureText(g, text, font, maxSize, flags);
         }
 
         public static void DrawTextAutoSize(Size maxSize, Control canvas, Graphics g)

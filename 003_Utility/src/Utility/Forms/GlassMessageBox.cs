@@ -494,7 +494,7 @@ namespace Utility.Forms
 
 			//Ensure icon can be seen
 			if(_icon != null)
-				size.Height = System.Math.Max(size.Height, 5+_icon.Height);
+				size.Height = System.Math.Max(size.Height, DEF_PADDING+_icon.Height);
 			
 			//Re-size the client area
 			ClientSize = size.Size + _textPadding.Size;
@@ -524,9 +524,7 @@ namespace Utility.Forms
 				textRegion = Size.Ceiling(g.MeasureString(Prompt, Font, textRegion, StringFormat.GenericDefault));
 
 				//Return the size
-				Rectangle rect = new Rectangle(_textPadding.Left, _textPadding.Top, textRegion.Width, textRegion.Height);
-				
-				return rect;
+				return new Rectangle(_textPadding.Left, _textPadding.Top, textRegion.Width, textRegion.Height);
 			}
 			finally
 			{

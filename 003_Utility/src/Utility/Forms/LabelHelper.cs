@@ -60,8 +60,7 @@ namespace Utility.Forms
                 labelSz.Height = float.PositiveInfinity;
                 labelSz = g.MeasureString(text, l.Font, labelSz, sf);
                 // Rounds and adds 3 pixels of slack, e.g. 31.6 becomes 35.
-                int h = (int)Math.Round(labelSz.Height) + 3;
-                return h;
+                return (int)Math.Round(labelSz.Height) + 3;
             }
         }
 

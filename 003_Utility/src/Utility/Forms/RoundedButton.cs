@@ -159,7 +159,7 @@ namespace Utility.Forms
 		/// If the Repeat Interval > 0, the control will continuously fire its Click event until the button is released
 		/// </summary>
 		[Description("If the button is held down, it will fire the Click event after this interval. Set to 0 for no repeat."),
-		DefaultValue(0),
+		DefaultValue(DEF_INTERVAL),
 		Browsable(true), 
 		Category("Behavior")]
 		public int RepeatInterval
@@ -177,7 +177,7 @@ namespace Utility.Forms
 
 		ContentAlignment _imgAlign = ContentAlignment.MiddleCenter;
 		
-		private int _repeatInterval = 0;
+		private int _repeatInterval = DEF_INTERVAL;
 		private Image _mainImage = null;
 		private System.Windows.Forms.Timer _repeatTimer = null;
 		/// <summary>

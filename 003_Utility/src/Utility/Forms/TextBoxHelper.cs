@@ -78,14 +78,12 @@ namespace Utility.Forms
         public static int GetScrollPos(this TextBox textbox, bool horizontalBar)
         {
             int barFlag = horizontalBar ? Win32.SB_HORZ : Win32.SB_VERT;
-            int pos = Win32.GetScrollPos(textbox.Handle, barFlag);
-            return pos;
+            return Win32.GetScrollPos(textbox.Handle, barFlag);
         }
         public static int GetScrollPos(this Control textbox, bool horizontalBar)
         {
             int barFlag = horizontalBar ? Win32.SB_HORZ : Win32.SB_VERT;
-            int pos = Win32.GetScrollPos(textbox.Handle, barFlag);
-            return pos;
+            return Win32.GetScrollPos(textbox.Handle, barFlag);
         }
         /// <summary>
         /// Set the current scrollbar position. 
