@@ -87,10 +87,7 @@ namespace Utility
         {
             // Registration is global for the process and applies to the type passed and, through
             // TypeDescriptor, to matching instances.
-            if (type is Type t)
-                TypeDescriptor.AddAttributes(t, new TypeConverterAttribute(typeof(DictionaryConverter)));
-            else
-                TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(DictionaryConverter)));
+            ListConverter.AddConverter(type, typeof(DictionaryConverter));
         }
 
         public static void RegisterAllDictionaries()
@@ -152,10 +149,7 @@ namespace Utility
 
         public static void Register(object type)
         {
-            if (type is Type t)
-                TypeDescriptor.AddAttributes(t, new TypeConverterAttribute(typeof(DictionaryConverter<K, V>)));
-            else
-                TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(DictionaryConverter<K, V>)));
+            ListConverter.AddConverter(type, typeof(DictionaryConverter<K, V>));
         }
 
         internal static void RegisterDictionary()

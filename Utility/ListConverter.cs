@@ -86,10 +86,19 @@ namespace Utility
 
         public static void Register(object type)
         {
-            if (type is Type t)
-                TypeDescriptor.AddAttributes(t, new TypeConverterAttribute(typeof(ListConverter)));
+            AddConverter(type, typeof(ListConverter));
+        }
+
+        /// <summary>
+        /// Gives the converter to a type when a Type is passed, otherwise to that one instance.
+        /// </summary>
+        internal static void AddConverter(object typeOrInstance, Type converterType)
+        {
+            var attr = new TypeConverterAttribute(converterType);
+            if (typeOrInstance is Type t)
+                TypeDescriptor.AddAttributes(t, attr);
             else
-                TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(ListConverter)));
+                TypeDescriptor.AddAttributes(typeOrInstance, attr);
         }
 
         public static void RegisterAllLists()
@@ -142,10 +151,7 @@ namespace Utility
 
         public static void Register(object type)
         {
-            if (type is Type t)
-                TypeDescriptor.AddAttributes(t, new TypeConverterAttribute(typeof(ListConverter<T>)));
-            else
-                TypeDescriptor.AddAttributes(type, new TypeConverterAttribute(typeof(ListConverter<T>)));
+            ListConverter.AddConverter(type, typeof(ListConverter<T>));
         }
 
         public static void RegisterList()
