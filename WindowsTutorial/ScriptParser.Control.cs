@@ -250,12 +250,12 @@ namespace WindowsTutorial
 		//top-level only 
 		private void Play( string[] scriptLines, string scriptPath )
 		{
-			// Playing while paused first resumes the old run; playing while actively running is
+			// Playing while paused first stops the old run; playing while actively running is
 			// treated as a programming error and triggers the debugger break.
 			if ( Active )
 			{
 				if ( Paused )
-					Resume();
+					Stop();
 				else
 					Diagnostics.Break(); //programming error
 			}
@@ -386,7 +386,8 @@ namespace WindowsTutorial
 		public void Stop(bool keepMovies, bool success)
 		{
 			_currentLine = 0;
-			RunState = ScriptState.Stopped;
+			// An error's state is kept, so HadError still tells after the stop that ends it.
+			RunState = HadError ? ScriptState.Error : ScriptState.Stopped;
 
 			BreakRunLoop();
 

@@ -1814,7 +1814,7 @@ namespace WindowsTutorial
 						case "root": target = AccessItem.Root; break;
 						case "focused": target = AccessItem.Focused; break;
 
-						default: target = AccessItem.Find(path, AccessItem.Root); break;
+						default: target = AccessItem.Find(window, AccessItem.Root); break;
 					}
 				}
 

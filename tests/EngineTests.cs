@@ -299,6 +299,18 @@ namespace WindowsTutorial.Tests
             Assert.True(ScriptHost.PumpUntil(() => Application.OpenForms.OfType<TutorialMessageBox>().Any(), 3000));
             parser.Stop();
             Assert.True(ScriptHost.PumpUntil(() => !Application.OpenForms.OfType<TutorialMessageBox>().Any(), 3000));
+
+            // Playing while a run is paused stops that run first, so its message closes and the
+            // new script runs to its end.
+            parser.PlayFile(ScriptHost.WriteScript("message \"Wait here\""));
+            Assert.True(ScriptHost.PumpUntil(() => Application.OpenForms.OfType<TutorialMessageBox>().Any(), 3000));
+            int ended = 0;
+            parser.ScriptEnded += (s, e) => ended++;
+            parser.Pause();
+            parser.Play("?r = 1");
+            Assert.True(ScriptHost.PumpUntil(() => ended == 2, 3000));
+            Assert.False(Application.OpenForms.OfType<TutorialMessageBox>().Any());
+            Assert.Equal(1, Var(parser, "r"));
         }
 
         [Fact]
@@ -361,7 +373,7 @@ namespace WindowsTutorial.Tests
                 Assert.Contains(messages[i], p.LastError.Message);
                 Assert.Equal(i == 3 ? 3 : 2, p.GetSourceLineFromLineRef(p.LastError.InternalLineRef));
                 Assert.False(p.GetVarSimple("z", null) is int);
-                Assert.True(p.Stopped);
+                Assert.True(p.Stopped && p.HadError);
             }
         }
 
@@ -464,6 +476,9 @@ namespace WindowsTutorial.Tests
                     Utility.Accessibility.AccessItem.FromHandle(form.Handle).Find("|>> 'Press' > 'NoSuch'"));
                 Assert.True(ScriptHost.PumpUntil(() => find.IsCompleted, 5000), "the search ends");
                 Assert.Null(find.Result);
+                // Without a window descriptor the window is a path from the desktop, and the
+                // child path is searched beneath it.
+                Assert.Equal("Press", new TutorialMethods().GetUi(false, "'EngTestForm'", "'Press'").Name);
             }
             finally
             {
