@@ -87,9 +87,9 @@ namespace MCI
 				if (tmrPositionChanged == null)
 				{
 					tmrPositionChanged = new System.Windows.Forms.Timer();
-					// The timer is disabled first and then enabled only if play-back was running,
+					// The timer is disabled first and then enabled only if play-back is running,
 					// so subscribing does not start polling on a stopped file.
-					StartTimer(false);
+					tmrPositionChanged.Enabled = false;
 					tmrPositionChanged.Interval = 100;
 					tmrPositionChanged.Tick += new EventHandler(tmrPositionChanged_Tick);
 				}
@@ -469,8 +469,14 @@ namespace MCI
 			// play the stream
 			const uint dwFlags = 0x00000001 | 0x00000004; // make sounds asyncrhonous and from memory, not the file
 														  // the wav files are set as Embedded Resources, so they aren't available to play directly
+			// The sound is read from the buffer after PlaySound returns, so the buffer stays pinned
+			// until the next sound, which stops this one, has started.
+			var playing = _wavBuffer;
+			_wavBuffer = GCHandle.Alloc(snd, GCHandleType.Pinned);
 			PlaySound(snd, IntPtr.Zero, dwFlags);
+			if (playing.IsAllocated) playing.Free();
 		}
+		private static GCHandle _wavBuffer;
 
 		[DllImport("Winmm.dll")]
 		private static extern long PlaySound(byte[] data, IntPtr hMod, uint dwFlags);

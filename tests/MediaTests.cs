@@ -63,7 +63,8 @@ namespace WindowsTutorial.Tests
             using (var media = new Media())
             {
                 int lastPosition = -1;
-                media.PositionChanged += (s, e) => lastPosition = e.Position;
+                PositionEventHandler onPosition = (s, e) => lastPosition = e.Position;
+                media.PositionChanged += onPosition;
                 media.Open(WriteWav(3));
                 Assert.Equal(3, media.Duration);
                 Assert.Equal("stopped", media.Status);
@@ -79,6 +80,13 @@ namespace WindowsTutorial.Tests
                 media.Stop();
                 Assert.Equal("stopped", media.Status);
                 Assert.Equal(0, media.Position);
+                // A first subscriber added while the file plays gets the position events too.
+                media.PositionChanged -= onPosition;
+                media.Play();
+                lastPosition = -1;
+                media.PositionChanged += onPosition;
+                Assert.True(ScriptHost.PumpUntil(() => lastPosition == 1, 3000));
+                media.Stop();
                 media.Close();
                 Assert.Equal("closed", media.Status);
             }
