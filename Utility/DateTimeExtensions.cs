@@ -30,7 +30,7 @@ namespace Utility
         /// <para>{s} Number of seconds </para>
         /// <para>{f} Number of milliseconds</para>
         /// </summary>
-        public static string ToString(this TimeSpan ts, string format)
+        public static string ToCustomString(this TimeSpan ts, string format)
         {
             // TimeSpan.ToString(format) doesn't support relative date, time or constituent TimeSpan format specifications
             List<object> args = new List<object>();

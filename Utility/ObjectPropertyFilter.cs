@@ -97,8 +97,8 @@ namespace Utility
         /// </summary>
         protected override void OnListChanged(ListChangedEventArgs e)
         {
-            base.OnListChanged(e);
             InvalidateCache();
+            base.OnListChanged(e);
         }
         private void InvalidateCache()
         {

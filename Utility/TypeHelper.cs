@@ -133,10 +133,10 @@ namespace Utility
 						}
 						// For a static method the component argument is ignored by Invoke.
 						try { defaultValue = m.Invoke(component, args); }
-						catch (NotImplementedException)
+						catch (TargetInvocationException ex) when (ex.InnerException is NotImplementedException)
 						{
-							// A method that throws NotImplementedException directly counts as "no
-							// default here", and the search moves on to the next overload. The
+							// A method that throws NotImplementedException (wrapped by Invoke) counts
+							// as "no default here", and the search moves on to the next overload. The
 							// args reset keeps the next method from reusing this signature's
 							// arguments.
 							args = null;
@@ -207,9 +207,9 @@ namespace Utility
 
 		public static void SetPropVal(PropertyDescriptor pd, object component, object value)
 		{
-			// A null is only written directly to reference-type properties. A null aimed at a
-			// value type falls to the final throw.
-			if ((value == null & pd.PropertyType.IsClass) || (value != null && pd.PropertyType.IsAssignableFrom(value.GetType())))
+			// A null is only written directly to properties that can hold it (reference, interface
+			// and nullable types). A null aimed at any other value type falls to the final throw.
+			if ((value == null & (!pd.PropertyType.IsValueType || Nullable.GetUnderlyingType(pd.PropertyType) != null)) || (value != null && pd.PropertyType.IsAssignableFrom(value.GetType())))
 				pd.SetValue(component, value);
 			else if (value is string && IsStringConvertible(pd.PropertyType))
 				pd.SetValue(component, ConvertFromString((string)value, pd.PropertyType));

@@ -273,7 +273,7 @@ namespace Utility.IO
 				result = Path.GetFullPath(path);
 				break;
 			case PathPart.Drive:
-				result = Path.GetPathRoot(path);
+				result = RemoveSlash(Path.GetPathRoot(path)).TrimEnd(':');
 				break;
 			}
 			if(result == null) result = "";

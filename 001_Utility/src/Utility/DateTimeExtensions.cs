@@ -37,7 +37,7 @@ namespace Utility
         /// and so on, with only the ones present consuming an index, so "{h}:{m:00}" becomes
         /// "{0}:{1:00}".
         /// </summary>
-        public static string ToString(this TimeSpan ts, string format)
+        public static string ToCustomString(this TimeSpan ts, string format)
         {
             List<object> itemToFormat = new List<object>();
             int argCount = 0;
